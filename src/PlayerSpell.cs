@@ -88,7 +88,7 @@ public class PlayerSpell : MonoBehaviour
         {
             if (Inputs.GetKeyDown(ActionKey.Spell3))
             {
-                if (PlayerSkillTree.Instance.skills["Archange"].isUnlocked)
+                if (PlayerSkillTree.Instance.skills["Archangel"].isUnlocked)
                 {
                     // Stopping by name only affects coroutines started by name, and ArchangeDelay
                     // is started by reference.
@@ -186,8 +186,7 @@ public class PlayerSpell : MonoBehaviour
             StartCoroutine(Tourbilol());
         }
 
-        // This check uses the key "Archangel" while the reset path uses "Archange"; both must
-        // exist in the skill dictionary or the lookup throws.
+        // This check and the reset path both read the skill key "Archangel".
         if (Inputs.GetKeyDown(ActionKey.Spell3) && PlayerSkillTree.Instance.skills["Archangel"].isUnlocked && canCastArchange)
         {
             StartCoroutine(Archange());

@@ -195,6 +195,8 @@ public class UIController : MonoBehaviour
 
         AddScreen(ref bossIntro);
 
+        AddScreen(ref fishingScreen);
+
         AddScreen(ref hidden);
 
         // High priority makes showing hidden clear the whole history, because every other screen
@@ -219,6 +221,7 @@ public class UIController : MonoBehaviour
             mapUI,
             dialogBox,
             shop,
+            fishingScreen,
             bossIntro
         };
         screenTransition[dialogBox] = new List<UIScreen> { inGameUI };
@@ -230,6 +233,7 @@ public class UIController : MonoBehaviour
 
         screenTransition[shop] = new List<UIScreen> { inGameUI };
         screenTransition[bossIntro] = new List<UIScreen> { inGameUI };
+        screenTransition[fishingScreen] = new List<UIScreen> { inGameUI };
 
         // From the hidden screen any screen may be opened, hidden included.
         screenTransition[hidden] = new List<UIScreen>(screens);

@@ -1,0 +1,118 @@
+// Stand-in for the Cinemachine camera package (not Cinemachine): virtual cameras with a priority and a lens,
+// POV axes turned by the mouse, a brain that puts its camera on the live (highest priority) virtual camera at
+// once (the blend time is kept, not played), and target group members.
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+namespace Cinemachine
+{
+    public struct LensSettings
+    {
+        public float FieldOfView;
+    }
+
+    public struct AxisState
+    {
+        public float Value;
+        public float m_MaxSpeed;
+    }
+
+    public struct CinemachineBlendDefinition
+    {
+        public float m_Time;
+    }
+
+    // Stand-in: pipeline parts are plain objects held by their virtual camera.
+    public abstract class CinemachineComponentBase { }
+
+    public class CinemachinePOV : CinemachineComponentBase
+    {
+        public AxisState m_VerticalAxis;
+        public AxisState m_HorizontalAxis;
+    }
+
+    public class CinemachineVirtualCamera : MonoBehaviour
+    {
+        public int Priority = 10;
+        public LensSettings m_Lens = new LensSettings { FieldOfView = 60f };
+        public Transform LookAt;
+        List<CinemachineComponentBase> pipeline = new List<CinemachineComponentBase>();
+
+        // Adds the part, replacing one of the same type.
+        public T AddCinemachineComponent<T>() where T : CinemachineComponentBase, new()
+        {
+            pipeline.RemoveAll(c => c is T);
+            var part = new T();
+            pipeline.Add(part);
+            return part;
+        }
+
+        internal CinemachinePOV POV => pipeline.OfType<CinemachinePOV>().FirstOrDefault();
+
+        // Stand-in only: priority and field of view, for the console's `objects`.
+        public override string StandInState() =>
+            "priority=" + Priority + " fov=" + m_Lens.FieldOfView.ToString("0.##", CultureInfo.InvariantCulture);
+    }
+
+    public class CinemachineBrain : MonoBehaviour
+    {
+        public CinemachineBlendDefinition m_DefaultBlend;
+
+        // The live virtual camera: the enabled one with the highest priority (the first found on a tie).
+        public CinemachineVirtualCamera ActiveVirtualCamera =>
+            StandIn.Live<CinemachineVirtualCamera>().Where(v => v.enabled).OrderByDescending(v => v.Priority).FirstOrDefault();
+
+        void LateUpdate()
+        {
+            CinemachineVirtualCamera live = ActiveVirtualCamera;
+            if (live == null) return;
+            CinemachinePOV pov = live.POV;
+            if (pov != null)
+            {
+                pov.m_HorizontalAxis.Value += Input.GetAxis("Mouse X") * pov.m_HorizontalAxis.m_MaxSpeed * Time.deltaTime;
+                pov.m_VerticalAxis.Value = Mathf.Clamp(
+                    pov.m_VerticalAxis.Value - Input.GetAxis("Mouse Y") * pov.m_VerticalAxis.m_MaxSpeed * Time.deltaTime, -70f, 70f);
+                live.transform.rotation = Quaternion.Euler(pov.m_VerticalAxis.Value, pov.m_HorizontalAxis.Value, 0f);
+            }
+            else if (live.LookAt != null)
+            {
+                CinemachineTargetGroup group = live.LookAt.GetComponent<CinemachineTargetGroup>();
+                live.transform.LookAt(group != null && group.Centre.HasValue ? group.Centre.Value : live.LookAt.position);
+            }
+            transform.SetPositionAndRotation(live.transform.position, live.transform.rotation);
+            Camera cam = GetComponent<Camera>();
+            if (cam != null) cam.fieldOfView = live.m_Lens.FieldOfView;
+        }
+
+        // Stand-in only: the live camera and blend time, for the console's `objects`.
+        public override string StandInState() =>
+            "live=" + (ActiveVirtualCamera?.name ?? "none") + " blend=" + m_DefaultBlend.m_Time.ToString("0.##", CultureInfo.InvariantCulture);
+    }
+
+    public class CinemachineTargetGroup : MonoBehaviour
+    {
+        List<Transform> members = new List<Transform>();
+
+        public void AddMember(Transform t, float weight, float radius) => members.Add(t);
+        public void RemoveMember(Transform t) => members.Remove(t);
+
+        // The mean position of the members still alive, which a camera looking at the group aims at.
+        internal Vector3? Centre
+        {
+            get
+            {
+                var alive = members.Where(m => m != null).ToList();
+                if (alive.Count == 0) return null;
+                Vector3 sum = Vector3.zero;
+                foreach (Transform m in alive) sum += m.position;
+                return sum / alive.Count;
+            }
+        }
+
+        // Stand-in only: the members' names, for the console's `objects`.
+        public override string StandInState() =>
+            "members=" + string.Join(",", members.Select(m => m != null ? m.name : "(destroyed)"));
+    }
+}
