@@ -38,7 +38,7 @@ namespace UnityEngine
     {
         Material instance;
         public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get; set; }
+        public Material sharedMaterial { get; set; } // set by the start, as the scene would
         // Reading it gives this renderer its own copy of the shared material, as Unity does.
         public Material material
         {
@@ -52,9 +52,17 @@ namespace UnityEngine
                 }
                 return instance;
             }
-            set { sharedMaterial = value; instance = null; }
         }
 
+        // A clone shares the original's material (its own copy, if it had one), as in Unity.
+        internal override void OnStandInCloned(Component original)
+        {
+            var o = (Renderer)original;
+            if (o.instance != null && o.instance.owner == o) sharedMaterial = o.instance;
+            instance = null;
+        }
+
+        // Stand-in only: hidden or not, and the values set on its own material, for the console's `objects`.
         public override string StandInState()
         {
             string values = instance != null && instance.owner == this ? instance.StandInValues() : "";

@@ -27,7 +27,8 @@ namespace AK.Wwise
     public class Event : BaseType
     {
         public uint Post(GameObject gameObject) => WwiseLog.Post(Name, gameObject);
-        public void Stop(GameObject gameObject, int transitionDuration = 0, AkCurveInterpolation curveInterpolation = AkCurveInterpolation.AkCurveInterpolation_Linear) =>
+        public void Stop(GameObject gameObject, int transitionDuration = 0,
+            AkCurveInterpolation curveInterpolation = AkCurveInterpolation.AkCurveInterpolation_Linear) =>
             WwiseLog.Line("Stop " + Name + " on " + WwiseLog.On(gameObject));
     }
 
