@@ -320,8 +320,8 @@ public class UIController : MonoBehaviour
 
         HideScreen(screen);
 
-        // remove called screen on history
-        screenHistory.Pop();
+        // remove called screen on history, unless hiding it already did
+        if (screenHistory.Count > 0 && screenHistory.Peek() == screen) screenHistory.Pop();
 
         if (screenHistory.Count == 0)
         {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's navigation (not Unity): the walkable ground is the flat plane y = 0, and an agent walks straight
-// to its destination.
+// to its destination, facing the way it walks.
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
@@ -32,7 +32,6 @@ namespace UnityEngine.AI
         public float stoppingDistance { get; set; }
         public float height { get; set; } = 2f;
         public bool isStopped { get; set; }
-        public bool updateRotation { get; set; } = true;
         // The path is cleared on arrival (within stoppingDistance), by ResetPath and by Warp.
         public bool hasPath { get; private set; }
         public bool pathPending => false;
@@ -85,7 +84,7 @@ namespace UnityEngine.AI
             Vector3 dir = to / d;
             currentVelocity = dir * speed;
             t.position += dir * Mathf.Min(speed * dt, d);
-            if (updateRotation) t.rotation = Quaternion.LookRotation(dir);
+            t.rotation = Quaternion.LookRotation(dir);
             if (d - speed * dt <= stoppingDistance) hasPath = false;
         }
 
