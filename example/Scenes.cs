@@ -14,6 +14,10 @@ public static partial class Scenes
     {
         StandIn.RegisterScene("Loading", 8, Loading);
         StandIn.RegisterScene("TutoIsland", 1, TutoIsland);
+        StandIn.RegisterScene("Game", 2, Game);
+        StandIn.RegisterScene("E1", 3, E1);
+        StandIn.RegisterScene("KingSlime", 6, KingSlime);
+        StandIn.RegisterScene("Boss2", 7, Boss2);
     }
 
     static void Loading()
@@ -33,7 +37,35 @@ public static partial class Scenes
         var text = studio.Add<TextMeshProUGUI>();
         text.text = "A game by the studio";
         studio.Add<FadeManager>("textStudio", text);
+        TutoEnemies();
+        TutoWorld();
     }
+
+    // The village: the common parts here; enemies, villagers and the world's ambient parts in their own files.
+    static void Game()
+    {
+        Managers();
+        Cameras(true);
+        Terrain(1);
+        foreach (string name in new[] { "TeleporterTuto", "TeleporterDeath", "TeleporterE1", "TeleporterKingSlime", "TeleporterCrabiboss" })
+            Obj(name, V(0, 0, 0));
+        Player(V(0, 0, 0));
+        GameEnemies();
+        GameVillage();
+        GameWorld();
+    }
+
+    static partial void TutoEnemies();
+    static partial void TutoWorld();
+    static partial void GameEnemies();
+    static partial void GameVillage();
+    static partial void GameWorld();
+    static void E1() => Dungeon();
+    static partial void Dungeon();
+    static void KingSlime() => KingSlimeArena();
+    static partial void KingSlimeArena();
+    static void Boss2() => CrabibossArena();
+    static partial void CrabibossArena();
 
     // The managers every playable scene holds; the first copies are kept across loads.
     static void Managers()
