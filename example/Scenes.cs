@@ -39,6 +39,7 @@ public static partial class Scenes
         studio.Add<FadeManager>("textStudio", text);
         TutoEnemies();
         TutoWorld();
+        TutoAmbient();
     }
 
     // The village: the common parts here; enemies, villagers and the world's ambient parts in their own files.
@@ -47,8 +48,9 @@ public static partial class Scenes
         Managers();
         Cameras(true);
         Terrain(1);
-        foreach (string name in new[] { "TeleporterTuto", "TeleporterDeath", "TeleporterE1", "TeleporterKingSlime", "TeleporterCrabiboss" })
-            Obj(name, V(0, 0, 0));
+        foreach (var (name, x, z) in new[] { ("TeleporterTuto", 0, 0), ("TeleporterDeath", 0, -3), ("TeleporterE1", 0, -15),
+                     ("TeleporterKingSlime", -6, -15), ("TeleporterCrabiboss", 6, -15) })
+            Obj(name, V(x, 0, z));
         Player(V(0, 0, 0));
         GameEnemies();
         GameVillage();
@@ -81,7 +83,6 @@ public static partial class Scenes
         cameraManager.Add<CinemachineTargetGroup>();
         cameraManager.Add<CameraManager>();
         var theme = Obj("ThemeManager").Add<ThemeManager>();
-        theme.GetType();
         StandIn.SetField(theme, "themeBank", new List<AK.Wwise.Bank> { new AK.Wwise.Bank { Name = "Main" } });
         Obj("CameraFadeEffect").Add<CameraFadeEffect>();
         var panel = Obj("InteractionPanel", V(-1000, -1000, 0));
@@ -89,20 +90,21 @@ public static partial class Scenes
         panel.Add<InteractionPanel>();
     }
 
+    // The scene's priorities: the player camera is live unless the game states choose another.
     static void Cameras(bool shop)
     {
         var main = Obj("Main Camera", V(0, 5, -10), tag: "MainCamera");
         main.Add<Camera>();
         main.Add<CinemachineBrain>();
-        foreach (string name in new[] { "Menu", "Player", "Aim", "Start" })
-            Obj("Virtual Camera " + name, V(0, 3, -6)).Add<CinemachineVirtualCamera>();
-        if (shop) Obj("Virtual Camera Shop", V(0, 3, -6)).Add<CinemachineVirtualCamera>();
-        var target = Obj("Virtual Camera Target", V(0, 3, -6));
-        target.Add<CinemachineVirtualCamera>();
-        target.Add<TargetGetManager>();
+        foreach (string name in new[] { "Menu", "Player", "Start", "Target" })
+            Obj("Virtual Camera " + name, V(0, 3, -6)).Add<CinemachineVirtualCamera>().Priority = name == "Player" ? 20 : 0;
+        Obj("Virtual Camera Aim", V(0.6f, 1.6f, -2.5f)).Add<CinemachineVirtualCamera>().Priority = 0;
+        if (shop) Obj("Virtual Camera Shop", V(0, 3, -6)).Add<CinemachineVirtualCamera>().Priority = 0;
+        GameObject.Find("Virtual Camera Target").Add<TargetGetManager>();
     }
 
-    // The ground: a terrain named "Map" whose splat map gives the footstep surfaces (layer 0 grass, 1 sand, ...).
+    // The ground: a terrain named "Map" whose splat map gives the footstep surfaces in PlayerSounds' order (layer 0 grass,
+    // 1 dirt, 2 sand, 3 rock).
     static Terrain Terrain(int layer)
     {
         var map = Obj("Map", V(-50, 0, -50));
@@ -118,14 +120,22 @@ public static partial class Scenes
     static GameObject Player(Vector3 position)
     {
         var player = Obj("Player", position, tag: "Player");
+        // The player, aim and lock-on cameras follow it from where Cameras placed them, taken as offsets.
+        foreach (var cam in Object.FindObjectsOfType<CinemachineVirtualCamera>())
+            if (cam.name != "Virtual Camera Menu" && cam.name != "Virtual Camera Start" && cam.name != "Virtual Camera Shop")
+            {
+                cam.Follow = player.transform;
+                cam.transform.position += position;
+            }
         var agent = player.Add<NavMeshAgent>();
         agent.speed = 5;
         var anim = player.Add<Animator>();
         anim.StandInClip("Attack", 0.5f, (0.2f, "PlaySwordHitSound"));
-        anim.StandInClip("Magie", 0.6f, (0.3f, "SpawnFireball"), (0.5f, "OnAnimationMagieEnd"));
-        anim.StandInClip("Slash", 0.6f, (0.3f, "SpawnSlash"));
+        anim.StandInClip("Magie", 0.6f, (0.3f, "SpawnFireball"), (0.4f, "SpawnSecondFireball"), (0.5f, "OnAnimationMagieEnd"));
+        anim.StandInClip("Slash", 0.6f, (0.3f, "PlayPlayerSlashSound"));
         anim.StandInClip("Walk", 0.5f, (0.25f, "PlayerFootstepSound"), (0.5f, "PlayerFootstepSound"));
         player.Add<CapsuleCollider>();
+        Obj("Body", V(0, 0, 0), player.transform).Add<SkinnedMeshRenderer>();
         var head = Obj("Head", V(0, 1.8f, 0), player.transform);
         var spawn = Obj("SpawnMagic", V(0, 1, 1), player.transform);
         var death = Obj("VFX Death", V(0, 0, 0), player.transform);
@@ -136,13 +146,16 @@ public static partial class Scenes
         var tourbilolCollider = tourbilol.Add<SphereCollider>();
         tourbilolCollider.isTrigger = true;
         tourbilolCollider.radius = 3;
+        tourbilolCollider.enabled = false; // only its radius is read: no trigger on the player stops the Crabiboss's charge
         var archange = Obj("Archangel", V(0, 1, 0), player.transform).Add<ParticleSystem>();
         player.Add<PlayerController>("vfxDeath", death);
         var sounds = player.Add<PlayerSounds>("terrain", Object.FindFirstObjectByType<Terrain>());
         player.Add<PlayerSpell>("prefabFireBall", Projectile("FireBall"), "prefabSlash", Projectile("Slash"), "spawnMagic", spawn.transform,
             "vfxTourbilol", new[] { tourbilol.Add<ParticleSystem>() }, "tourbilolCollider", tourbilolCollider, "playerSounds", sounds,
             "archangeParticles", archange, "invicibilityBubble", bubble);
-        player.Add<PlayerTarget>();
+        var cursor = StandIn.Prefab("TargetCursor");
+        cursor.Add<MeshRenderer>();
+        player.Add<PlayerTarget>("cursorPrefab", cursor);
         player.Add<PlayerInitializer>();
         var stats = Obj("PlayerStats", V(0, 0, 0), player.transform);
         stats.Add<PlayerSkillTree>();

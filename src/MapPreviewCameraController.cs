@@ -45,7 +45,8 @@ public class MapPreviewCameraController : MonoBehaviour
         //Set Position
         if (float.IsNaN(offset.x) || float.IsNaN(offset.y))
         {
-            // A NaN offset leaves the camera's position and size unchanged for that frame.
+            // A NaN offset (a drag at zoom 0) is dropped; the camera's position and size stay unchanged for that frame.
+            offset = Vector2.zero;
             return;
         }
         cam.transform.position = player.position + new Vector3(mapPosition.x + offset.x, 50, mapPosition.y + offset.y);

@@ -20,7 +20,7 @@ public class OldSoundManager : MonoBehaviour
     static OldSoundManager instance;
 
     /// <summary>
-    /// The first instance survives scene loads and the others are meant to be discarded.
+    /// The first instance survives scene loads and the others are discarded.
     /// </summary>
     private void Awake()
     {
@@ -31,7 +31,7 @@ public class OldSoundManager : MonoBehaviour
         }
         else
         {
-            if (FindAnyObjectByType<OldSoundManager>())
+            if (!instance)
             {
                 instance = FindAnyObjectByType<OldSoundManager>();
             }

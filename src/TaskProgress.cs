@@ -71,7 +71,7 @@ public class TaskProgress
 			if (isCompleted)
 				return;
 
-			Ennemies ennemy = (Ennemies)paramList["Enemy"];
+			Ennemies ennemy = paramList["Enemy"] as Ennemies;
 			if (ennemy != null && ennemy.GetType().Name.Equals(task.enemyTypeAssemblyName))
 			{
 				count++;

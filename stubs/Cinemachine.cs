@@ -1,6 +1,7 @@
 // Stand-in for the Cinemachine camera package (not Cinemachine): virtual cameras with a priority and a lens,
-// POV axes turned by the mouse, a brain that puts its camera on the live (highest priority) virtual camera at
-// once (the blend time is kept, not played), and target group members.
+// POV axes turned by the mouse, a followed target kept at the scene's offset (turned by the POV's yaw), a brain that
+// puts its camera on the live (highest priority, the latest set on a tie) virtual camera at once (the blend time is
+// kept, not played), and target group members.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -35,10 +36,29 @@ namespace Cinemachine
 
     public class CinemachineVirtualCamera : MonoBehaviour
     {
-        public int Priority = 10;
+        static int stamps;
+        int priority = 10;
+        internal int stamp;
+        public int Priority { get => priority; set { priority = value; stamp = ++stamps; } }
         public LensSettings m_Lens = new LensSettings { FieldOfView = 60f };
         public Transform LookAt;
+        // What the scene's camera body follows (set by the start, as the scene file would).
+        public Transform Follow;
+        Vector3 followOffset;
         List<CinemachineComponentBase> pipeline = new List<CinemachineComponentBase>();
+
+        // The offset to the followed target is the one the scene placed it at.
+        void Awake()
+        {
+            if (Follow != null) followOffset = transform.position - Follow.position;
+        }
+
+        internal void Place()
+        {
+            if (Follow == null) return;
+            CinemachinePOV pov = POV;
+            transform.position = Follow.position + Quaternion.Euler(0, pov != null ? pov.m_HorizontalAxis.Value : 0, 0) * followOffset;
+        }
 
         // Adds the part, replacing one of the same type.
         public T AddCinemachineComponent<T>() where T : CinemachineComponentBase, new()
@@ -60,9 +80,10 @@ namespace Cinemachine
     {
         public CinemachineBlendDefinition m_DefaultBlend;
 
-        // The live virtual camera: the enabled one with the highest priority (the first found on a tie).
+        // The live virtual camera: the enabled one with the highest priority (the latest set on a tie).
         public CinemachineVirtualCamera ActiveVirtualCamera =>
-            StandIn.Live<CinemachineVirtualCamera>().Where(v => v.enabled).OrderByDescending(v => v.Priority).FirstOrDefault();
+            StandIn.Live<CinemachineVirtualCamera>().Where(v => v.enabled).OrderByDescending(v => v.Priority)
+                .ThenByDescending(v => v.stamp).FirstOrDefault();
 
         void LateUpdate()
         {
@@ -76,7 +97,8 @@ namespace Cinemachine
                     pov.m_VerticalAxis.Value - Input.GetAxis("Mouse Y") * pov.m_VerticalAxis.m_MaxSpeed * Time.deltaTime, -70f, 70f);
                 live.transform.rotation = Quaternion.Euler(pov.m_VerticalAxis.Value, pov.m_HorizontalAxis.Value, 0f);
             }
-            else if (live.LookAt != null)
+            live.Place();
+            if (pov == null && live.LookAt != null)
             {
                 CinemachineTargetGroup group = live.LookAt.GetComponent<CinemachineTargetGroup>();
                 live.transform.LookAt(group != null && group.Centre.HasValue ? group.Centre.Value : live.LookAt.position);

@@ -106,10 +106,12 @@ namespace UnityEngine
             return true;
         }
 
-        // Stand-in only: lens, for the console's `objects`.
-        public override string StandInState() => orthographic
+        // Stand-in only: lens, the layers' cull distances set and the fog it renders, for the console's `objects`.
+        public override string StandInState() => (orthographic
             ? "orthographicSize=" + orthographicSize.ToString("0.##", CultureInfo.InvariantCulture)
-            : "fov=" + fieldOfView.ToString("0.##", CultureInfo.InvariantCulture);
+            : "fov=" + fieldOfView.ToString("0.##", CultureInfo.InvariantCulture)) +
+            string.Concat(cullDistances.Select((d, i) => d > 0 ? " cull[" + i + "]=" + d.ToString(CultureInfo.InvariantCulture) : "")) +
+            (RenderSettings.fog ? " fog=" + RenderSettings.fogDensity.ToString("0.####", CultureInfo.InvariantCulture) : "");
     }
 
     public static class RenderSettings

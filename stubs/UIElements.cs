@@ -118,6 +118,8 @@ namespace UnityEngine.UIElements
 
         public string name { get; set; }
         public VisualElement parent { get; private set; }
+        // Its type, then its name (DebugUIScreens keeps what comes before the space).
+        public override string ToString() => GetType().Name + " " + name;
         public InlineStyle style { get; } = new InlineStyle();
         public ElementTransform transform { get; } = new ElementTransform();
         public PickingMode pickingMode { get; set; }
