@@ -20,7 +20,8 @@ public static partial class Scenes
         Patrol<Slime>("SlimePatrol", V(30, 0, 15), 1, 3, "Piece of green Slime");
         Patrol<SlimeBoue>("SlimeBouePatrol", V(-30, 0, 15), 2, 2, "Piece of orange Slime");
         Patrol<Crabibi>("CrabibiPatrol", V(15, 0, -30), 1, 2, "Crab claws");
-        foreach (Vector3 p in new[] { V(-20, 0, -30), V(-26, 0, -34) }) Clam(p);
+        Clam("Palourde0", V(-20, 0, -30));
+        Clam("Palourde1", V(-26, 0, -34));
     }
 
     // E1: a goblin patrol and the portal back to the village.
@@ -145,9 +146,9 @@ public static partial class Scenes
     }
 
     // A clam: wakes near the player, fires three shots a volley and turns invincible between volleys.
-    static void Clam(Vector3 position)
+    static void Clam(string name, Vector3 position)
     {
-        var go = Enemy("Palourde", position, null, "Pearl");
+        var go = Enemy(name, position, null, "Pearl");
         var anim = go.Add<Animator>();
         anim.StandInClip("attack", 1f, (0.5f, "StartAnimShoot"));
         // The closed shell: its clip keeps the clam invincible while it plays.

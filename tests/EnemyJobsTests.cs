@@ -13,7 +13,7 @@ using Xunit;
 public class EnemyJobsTests
 {
     static readonly string[] Boot = { "wait 1", "press Return", "wait 2", "press Return", "press Return", "press Return",
-        "press Return", "press Return", "press Return", "wait 1", "wait " + (System.Environment.GetEnvironmentVariable("ENM_B") ?? "0.01") };
+        "press Return", "press Return", "press Return", "wait 1" };
     // Through the tutorial's portal into the village, arriving at (0, 0, 0).
     static readonly string[] ToGame = Boot.Concat(new[] { "hold W", "wait 1.6", "release W", "press E", "wait 0.5",
         "click Yes, now.", "wait 5" }).ToArray();
@@ -62,6 +62,9 @@ public class EnemyJobsTests
         Assert.Contains("ItemName: Gold", loot);
         Assert.Contains("XPBar/Number: ", loot);
         Assert.Contains("QuestObjectives: Kill Lava Slime: 2/3", session.Do("press J", "wait 0.5", "screen"));
+        // A clam is no Ennemies: its death passes the hunts by (Session.Do fails on any exception).
+        session.Do("press Escape", "wait 0.5");
+        Assert.Contains("Post deathSound on Palourde0", Hunt(session, "Palourde", 1));
     }
 
     // A player who looks before moving: each call runs commands and returns what they printed.
@@ -190,7 +193,7 @@ public class EnemyJobsTests
         string clams = output.After("wait 5.4");
         Assert.Contains("[Wwise] Post bubbleSound on Palourde", clams);
         Assert.Contains("ShotPalourde(Clone)", clams);
-        Assert.Matches(@"Palourde \(.*bools\[isActive,isInvincible\]", clams);
+        Assert.Matches(@"Palourde\d \(.*bools\[isActive,isInvincible\]", clams);
     }
 
     [Fact]
