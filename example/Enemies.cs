@@ -19,9 +19,10 @@ public static partial class Scenes
     {
         Patrol<Slime>("SlimePatrol", V(30, 0, 15), 1, 3, "Piece of green Slime");
         Patrol<SlimeBoue>("SlimeBouePatrol", V(-30, 0, 15), 2, 2, "Piece of orange Slime");
-        Patrol<Crabibi>("CrabibiPatrol", V(15, 0, -30), 1, 2, "Crab claws");
+        Patrol<Crabibi>("CrabibiPatrol", V(15, 0, -30), 1, 4, "Crab claws");
         Clam("Palourde0", V(-20, 0, -30));
         Clam("Palourde1", V(-26, 0, -34));
+        Clam("Palourde2", V(-20, 0, -38));
     }
 
     // E1: a goblin patrol and the portal back to the village.
