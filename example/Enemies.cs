@@ -92,7 +92,13 @@ public static partial class Scenes
         var timelineDeath = Obj("TimeLineDeath");
         timelineDeath.Add<DestroyTimeLine>("TimeLineStart", timelineStart);
         timelineDeath.Add<PauseAnim>("KingBoss", boss);
-        timelineDeath.SetActive(false);
+        // The start timeline's activation track turns the death timeline off once the scene has started.
+        void Started(UnityEngine.SceneManagement.Scene s, UnityEngine.SceneManagement.LoadSceneMode m)
+        {
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= Started;
+            timelineDeath.SetActive(false);
+        }
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += Started;
         boss.Add<Crabiboss>("m_playerTarget", player.transform, "rock_prefab", rock, "TimeLineDeath", timelineDeath,
             "sandMat", new Material((Shader)null) { name = "Sand" }, "mesh", boss.GetComponentInChildren<SkinnedMeshRenderer>(),
             "center", centre.transform, "vfxTourbillon", Particles("Tourbillon"), "vfxCrabCharge", Particles("Charge"),

@@ -213,6 +213,9 @@ public class EnemyJobsTests
         string dead = output.After("press V").After("objects");
         Assert.Matches(@"Crabiboss \(.*speed=0\n", dead);
         Assert.Contains("TimeLineDeath (", dead);
+        // The death timeline's second enable destroys the start timeline.
+        Assert.Contains("TimeLineStart (", output.After("wait 17").Until("hold W"));
+        Assert.DoesNotContain("TimeLineStart (", dead);
         Assert.DoesNotContain("Name: Boss", output.After("wait 1.5").After("wait 1.5").After("wait 1.5"));
     }
 
