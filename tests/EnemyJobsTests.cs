@@ -160,6 +160,21 @@ public class EnemyJobsTests
     // ---- Rules
 
     [Fact]
+    public void HitsKnockASlimeBackThroughTheChainThenNotForTwoSecondsThenAgain()
+    {
+        // Up to the tutorial's slimes, until one stands in reach; strikes at 0 s, 1.4 s (chain over at 0.8) and 3.2 s.
+        string[] hit = { "objects", "press Mouse0", "wait 0.4", "objects" };
+        string output = Play(Boot, new[] { "hold D", "wait 2.4", "release D", "hold W", "wait 1.6", "release W", "wait 6.5" }
+            .Concat(hit).Append("wait 1").Concat(hit).Append("wait 1.4").Concat(hit).ToArray());
+        string[] seen = Regex.Split(output, "> objects\n").Skip(1).ToArray();
+        float Gap(string o) => (Where(o, "Slime0") - Where(o, "Player")).magnitude;
+        // Knocked back it flies off at 4 m/s; immune, only the hit's own slowdown backs it off at 2 m/s.
+        var pushes = Enumerable.Range(0, 3).Select(i => Gap(seen[2 * i + 1]) - Gap(seen[2 * i])).ToArray();
+        Assert.Equal(3, Count(output, "Post hitSound on Slime0"));
+        Assert.True(pushes[0] > 1.2f && pushes[1] < 1f && pushes[1] > 0.4f && pushes[2] > 1.2f, string.Join(" ", pushes));
+    }
+
+    [Fact]
     public void GoblinsHitThroughTheirClipsAndEachDeathCountsOnce()
     {
         using var session = new Session();
