@@ -25,27 +25,29 @@ public static partial class Scenes
         Clam("Palourde2", V(-20, 0, -38));
     }
 
-    // E1: a goblin patrol and the portal back to the village.
-    static partial void Dungeon()
+    // What a dungeon or arena holds first: the managers, the cameras, the ground (its splat layer), the tutorial's
+    // fallback teleporter and the arrival one, and the player standing on them.
+    static GameObject Arrival(int ground, string teleporter, Vector3 at)
     {
         Managers();
         Cameras(false);
-        Terrain(3);
-        Obj("TeleporterTuto", V(0, 0, 0));
-        Obj("TeleporterE1", V(0, 0, 0));
-        Player(V(0, 0, 0));
+        Terrain(ground);
+        Obj("TeleporterTuto", at);
+        Obj(teleporter, at);
+        return Player(at);
+    }
+
+    // E1: a goblin patrol and the portal back to the village.
+    static partial void Dungeon()
+    {
+        Arrival(3, "TeleporterE1", V(0, 0, 0));
         Patrol<GobelinSword>("GobelinPatrol", V(0, 0, -20), 2, 3, null);
         DungeonPortal();
     }
 
     static partial void KingSlimeArena()
     {
-        Managers();
-        Cameras(false);
-        Terrain(0);
-        Obj("TeleporterTuto", V(0, 0, -20));
-        Obj("TeleporterKingSlime", V(0, 0, -20));
-        var player = Player(V(0, 0, -20));
+        var player = Arrival(0, "TeleporterKingSlime", V(0, 0, -20));
         var points = new[] { V(12, 0, 12), V(-12, 0, 12), V(12, 0, -12), V(-12, 0, -12) }
             .Select((p, i) => Obj("WayPoint" + i, p).transform).ToList();
         var king = Boss("KingSlime", V(0, 0, 10), 7, V(4, 4, 4));
@@ -64,12 +66,7 @@ public static partial class Scenes
 
     static partial void CrabibossArena()
     {
-        Managers();
-        Cameras(false);
-        Terrain(1);
-        Obj("TeleporterTuto", V(0, 0, -9));
-        Obj("TeleporterCrabiboss", V(0, 0, -9));
-        var player = Player(V(0, 0, -9));
+        var player = Arrival(1, "TeleporterCrabiboss", V(0, 0, -9));
         // The sand floor the rocks break on, and the walls that stop a charge.
         Obj("Ground", V(0, -0.6f, 0)).Add<BoxCollider>().size = V(100, 1, 100);
         foreach (Vector3 p in new[] { V(40, 2, 0), V(-40, 2, 0), V(0, 2, 40), V(0, 2, -40) })
