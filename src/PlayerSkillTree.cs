@@ -302,6 +302,8 @@ public class PlayerSkillTree : MonoBehaviour
     
     public void UpgradeDodge(float amount)
     {
+        stats.manaRegen += amount;
+        Debug.Log($"Upgrading Mana Regen by {amount}");
     }
     
     /// <summary>
@@ -384,10 +386,12 @@ public class PlayerSkillTree : MonoBehaviour
     
     public void UnlockAllSkills()
     {
-        // Every skill is marked unlocked and its Effect runs, whether or not it was unlocked
-        // before, and no skill points change.
+        // Every skill still locked is marked unlocked and its Effect runs once, and no skill points
+        // change.
         foreach (var VARIABLE in skills)
         {
+            if (VARIABLE.Value.isUnlocked)
+                continue;
             VARIABLE.Value.isUnlocked = true;
             VARIABLE.Value.Effect(VARIABLE.Value.Amount);
         }

@@ -305,8 +305,8 @@ public class PlayerSpell : MonoBehaviour
     private System.Collections.IEnumerator Archange()
     {
         canCastArchange = false;
-        // Scales the magic value read in Start, so level-up magic gains made later are overwritten
-        // here and again when the buff ends.
+        // Raises the magic the player has when casting by half and gives it back when the buff ends.
+        initialMagie = PlayerStat.Instance.magic;
         PlayerStat.Instance.magic = initialMagie * 1.5f;
         archangeParticles.Play();
 

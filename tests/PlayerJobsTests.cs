@@ -99,8 +99,8 @@ public class PlayerJobsTests
         Assert.Equal(2, Regex.Matches(doubled.Until("screen"), "fireBallEvent").Count);
         Has(doubled.After("screen"), "ManaBar/Number: 130/150", "Skill01/CDLabel: 1.");
         Assert.Contains("ParticleSystem playing", Line(output.After("press Alpha3"), "Archangel"));
-        // The buff scales the magic read when the game began (5), as PlayerSpell says.
-        Assert.Contains("Mag Atk : 7.5", output.After("press Alpha3").After("screen"));
+        // The buff raises the magic the player has when casting (15) by half.
+        Assert.Contains("Mag Atk : 22.5", output.After("press Alpha3").After("screen"));
         Assert.Contains("InvincibilityBubble", output.After("press Alpha4").Until("wait 5"));
         string cooling = output.After("wait 5");
         Has(cooling.Until("hold LeftControl"), "Skill03/CDLabel: 5", "Skill04/CDLabel: 5");
@@ -117,7 +117,7 @@ public class PlayerJobsTests
             "UnlockButton: Unlock");
         Has(output.After("click Unlock").Until("click LifeTrade"), "Phys Atk : 10", "Skill already unlocked", "Point : 49");
         Assert.Contains("Unlock previous skills first", output.After("click LifeTrade"));
-        Has(output.After("click UnlockAll"), "Atk : 20 | Mag Atk : 15 | Health : 175", "Point : 49");
+        Has(output.After("click UnlockAll"), "Phys Atk : 15 | Mag Atk : 15 | Health : 175", "Mana Regen : 11", "Point : 49");
     }
 
     [Fact]
