@@ -17,8 +17,8 @@ public static partial class Scenes
 
     static partial void GameEnemies()
     {
-        Patrol<Slime>("SlimePatrol", V(30, 0, 15), 1, 3, "Piece of green Slime");
-        Patrol<SlimeBoue>("SlimeBouePatrol", V(-30, 0, 15), 2, 2, "Piece of orange Slime");
+        Patrol<Slime>("SlimePatrol", V(30, 0, 15), 1, 5, "Piece of green Slime");
+        Patrol<SlimeBoue>("SlimeBouePatrol", V(-30, 0, 15), 2, 3, "Piece of orange Slime");
         Patrol<Crabibi>("CrabibiPatrol", V(15, 0, -30), 1, 4, "Crab claws");
         Clam("Palourde0", V(-20, 0, -30));
         Clam("Palourde1", V(-26, 0, -34));
@@ -58,7 +58,7 @@ public static partial class Scenes
             "mesh", king.GetComponentInChildren<SkinnedMeshRenderer>());
         // The scene's intro timeline, its one signal calling StartUICoroutine.
         var intro = Obj("IntroTimeline");
-        intro.Add<ShowUIName>();
+        intro.Add<ShowUIName>().onIntroEnd.AddListener(king.GetComponent<KingSlime>().StartBossFight);
         var timeline = intro.Add<Animator>();
         timeline.StandInClip("Play", 1f, (0.5f, "StartUICoroutine"));
         timeline.SetTrigger("Play");

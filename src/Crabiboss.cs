@@ -74,6 +74,7 @@ public class Crabiboss : MonoBehaviour, IDamageable
         timerSpin=timerSpinMax;
         sandMat.SetFloat("_AreaRadius",0);
         isHit = false;
+        EventManager.TriggerEvent("OnEnterBossFight", new ParamList {{"bossName", "Crabiboss"},{"bossHealth", m_hp},{"bossMaxHealth", m_hpMax}});
 
         // The boss box collider and the player capsule never collide physically, so the charge and
         // spin only reach the player through OnTriggerEnter.

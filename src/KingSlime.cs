@@ -150,6 +150,14 @@ public class KingSlime : MonoBehaviour, IDamageable
         }
     }
 
+    /// <summary>
+    /// Called when the intro is over: the fight starts and the boss bar shows.
+    /// </summary>
+    public void StartBossFight()
+    {
+        EventManager.TriggerEvent("OnEnterBossFight", new ParamList { { "bossName", "King Slime" }, { "bossHealth", m_hp }, { "bossMaxHealth", m_hpMax } });
+    }
+
     bool isHit;
     float timerHit;
     [SerializeField]

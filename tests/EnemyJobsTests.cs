@@ -52,7 +52,7 @@ public class EnemyJobsTests
         session.Do(new[] { "hold D", "wait 0.84", "release D", "hold S", "wait 0.84", "release S", "press E", "wait 0.5" }
             .Concat(Enumerable.Repeat("press Return", 8)).Concat(new[] { "hold A", "wait 6", "release A", "hold W", "wait 2", "release W" }).ToArray());
         Assert.Contains("[World] Name: Lava Slime : lvl 2", session.Do("screen"));
-        string hunt = Hunt(session, "SlimeBoue", 2);
+        string hunt = Hunt(session, "SlimeBoue", 3);
         Assert.Contains("[World] EnemyDamagePopUp(Clone): 150", hunt);
         // Dissolving: the body's _TimeRatio on its way from 0 to 1.
         Assert.Matches(@"SlimeBoue\d \(.*\n.*_TimeRatio=0\.\d", hunt);
@@ -61,7 +61,8 @@ public class EnemyJobsTests
         Assert.Contains("Quantity: x 1", loot);
         Assert.Contains("ItemName: Gold", loot);
         Assert.Contains("XPBar/Number: ", loot);
-        Assert.Contains("QuestObjectives: Kill Lava Slime: 2/3", session.Do("press J", "wait 0.5", "screen"));
+        // The village holds the three the hunt asks for: its sheet has no task left.
+        Assert.Matches("QuestTitle: Lava Slime Hunt\n(?!  QuestSheet/QuestObjectives)", session.Do("press J", "wait 0.5", "screen"));
         // A clam is no Ennemies: its death passes the hunts by (Session.Do fails on any exception).
         session.Do("press Escape", "wait 0.5");
         Assert.Contains("Post deathSound on Palourde0", Hunt(session, "Palourde", 1));
@@ -130,10 +131,10 @@ public class EnemyJobsTests
     {
         using var session = new Session();
         Assert.Contains("[Scene] KingSlime", session.Do(Portal("A")));
-        string intro = session.Do("screen", "press Keypad0", "wait 3.5", "screen");
-        Assert.Contains("Screen/BossName: King Slime", intro.Until("press Keypad0"));
+        string intro = session.Do("screen", "wait 3.5", "screen");
+        Assert.Contains("Screen/BossName: King Slime", intro.Until("wait 3.5"));
         Assert.DoesNotContain("BossName", intro.After("wait 3.5"));
-        Assert.Contains("UIScreenInGameUI/Name: Boss", intro.After("wait 3.5"));
+        Assert.Contains("UIScreenInGameUI/Name: King Slime", intro.After("wait 3.5"));
         var waypoints = new[] { new Vector3(12, 0, 12), new Vector3(-12, 0, 12), new Vector3(12, 0, -12), new Vector3(-12, 0, -12) };
         string seen = "", fight = "";
         // Waits for the boss to stand on a waypoint or land on the player, walks up to face it and strikes, until it falls.
@@ -154,7 +155,7 @@ public class EnemyJobsTests
         Assert.InRange(Count(fight, "[Log] ATTACK"), 2, 3);
         string end = session.Do("objects", "wait 1.5", "screen");
         Assert.DoesNotMatch("(?m)^KingSlime \\(", end);
-        Assert.DoesNotContain("Name: Boss", end.After("wait 1.5"));
+        Assert.DoesNotContain("Name: King Slime", end.After("wait 1.5"));
     }
 
     // ---- Rules
@@ -200,7 +201,7 @@ public class EnemyJobsTests
     public void CrabJetsAndClamVolleysHurtTheirWay()
     {
         string output = Play(ToGame, new[] { "hold D", "wait 3", "release D", "hold S", "wait 5.01", "release S", "wait 2", "objects",
-            "wait 3", "screen", "hold A", "wait 5.4", "release A", "hold S", "wait 1", "release S" }
+            "wait 1", "screen", "hold A", "wait 5.4", "release A", "hold S", "wait 1", "release S" }
             .Concat(Enumerable.Repeat(new[] { "wait 0.5", "objects" }, 16).SelectMany(c => c)).ToArray());
         Assert.Contains("[Wwise] Post hydroSound on Crabibi0", output.After("wait 5.01"));
         Assert.Contains("Hydrocanon(Clone)", output.After("wait 5.01").After("objects"));
@@ -214,10 +215,11 @@ public class EnemyJobsTests
     [Fact]
     public void CrabibossCyclesItsAttacksAndItsDeathPlaysItsTimelineAndEndsTheFight()
     {
-        string output = Play(Portal("D"), "press Keypad0", "wait 1.5", "screen", "press Keypad2", "press Keypad3", "press Keypad1",
+        string output = Play(Portal("D"), "screen", "press Keypad0", "wait 1.5", "screen", "press Keypad2", "press Keypad3", "press Keypad1",
             "wait 1.5", "screen", "press Keypad0", "wait 17", "objects", "hold W", "wait 1", "release W", "press V", "press Mouse0",
             "wait 0.3", "press Mouse0", "wait 0.3", "objects", "wait 1.5", "screen");
         Assert.Contains("[Scene] Boss2", output);
+        Assert.Contains("UIScreenInGameUI/Name: Crabiboss", output.Until("press Keypad0"));
         Assert.Contains("UIScreenInGameUI/Name: Boss", output.After("wait 1.5").Until("press Keypad2"));
         Assert.DoesNotContain("Name: Boss", output.After("press Keypad1").Until("press Keypad0"));
         string cycle = output.Until("wait 17").Substring(output.IndexOf("[Scene] Boss2")) + output.After("wait 17").Until("objects");
