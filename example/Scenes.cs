@@ -75,13 +75,14 @@ public static partial class Scenes
         Obj("QuestManager").Add<QuestManager>();
         Obj("Inventory").Add<Inventory>();
         Obj("DialogueManager").Add<DialogueManager>("dialogueText", Resources.Load<TextAsset>("Dialogues"));
+        // CameraManager before UIController, so the title's first MainMenu state reaches the cameras.
+        var cameraManager = Obj("CameraManager");
+        cameraManager.Add<CinemachineTargetGroup>();
+        cameraManager.Add<CameraManager>();
         var ui = Obj("UIController");
         ui.Add<UIDocument>();
         ui.Add<UiSoundEvent>();
         ui.Add<UIController>();
-        var cameraManager = Obj("CameraManager");
-        cameraManager.Add<CinemachineTargetGroup>();
-        cameraManager.Add<CameraManager>();
         var theme = Obj("ThemeManager").Add<ThemeManager>();
         StandIn.SetField(theme, "themeBank", new List<AK.Wwise.Bank> { new AK.Wwise.Bank { Name = "Main" } });
         Obj("CameraFadeEffect").Add<CameraFadeEffect>();

@@ -288,6 +288,8 @@ public class CameraManager : MonoBehaviour
 
     public void DisableShopCamera(ParamList _param)
     {
-        shopCamera.Priority = 0;
+        // Only the village has a shop camera; elsewhere the cameras stay as they are.
+        if (shopCamera != null)
+            shopCamera.Priority = 0;
     }
 }

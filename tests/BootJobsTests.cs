@@ -18,6 +18,7 @@ public class BootJobsTests
         Assert.Contains("[Wwise] Post MainMusic_Play", title);
         Assert.Contains("[Wwise] SetRTPCValue MusicVolume=50", title);
         Assert.Contains("TextMeshProUGUI alpha=0\n", output.After("wait 0.9").Until("wait 2.1"));
+        Assert.Contains("live=Virtual Camera Start", output.After("wait 0.9").Until("wait 2.1"));
         Assert.Contains("TextMeshProUGUI alpha=0.4", output.After("wait 2.1").Until("screen"));
         Assert.Contains("TextMeshProUGUI alpha=0.1", output.After("wait 2"));
         Assert.Contains("live=Virtual Camera Start", output.After("wait 2.1").Until("screen"));
@@ -70,7 +71,7 @@ public class BootJobsTests
         string output = GameRun.Play("wait 1", "press Return", "wait 3", "press Return", "press Return", "wait 0.2",
             "press Return", "press Return", "wait 0.2", "press Return", "press Return", "wait 1.5",
             "press Escape", "wait 1", "screen", "objects", "press Return", "wait 1", "press I", "wait 1", "screen",
-            "press Escape", "wait 1.5", "screen", "objects");
+            "press Escape", "wait 1.5", "screen", "objects", "press B", "wait 1", "press Escape", "wait 1.5", "screen");
         string menu = output.After("press Escape").Until("press Return");
         Assert.Contains("[Wwise] State Game_MainMenu", menu);
         Assert.Contains("UIScreenMainMenu/PressKey", menu);
@@ -82,5 +83,7 @@ public class BootJobsTests
         Assert.DoesNotContain("UIScreenInventory", game.After("screen"));
         Assert.Contains("HealthBar/Number: 100/100", game.After("screen"));
         Assert.Contains("priority=20", Line(game, "Virtual Camera Player"));
+        // The tutorial has no shop camera: Escape still closes the shop.
+        Assert.DoesNotContain("UIScreenShopUI", output.After("press B").After("screen"));
     }
 }
