@@ -118,17 +118,18 @@ public class VillageJobsTests
     {
         string o = Play(Walk(0.9f, "A"), Skip, "press E", "wait 1", "click I will help You", "wait 1.5",
             "press J", "wait 1", "screen", "click Fish Jelly", "wait 0.2", "screen", "click AcceptQuestButton", "press J",
-            "wait 1.5", "screen", Walk(0.6f, "W", "D"), Fish, "screen", "press H", "wait 2", "press H", "wait 2", "screen",
-            "press H", "wait 2", "screen", "press U", "wait 0.5", "screen");
+            "wait 1.5", "screen", Walk(0.6f, "W", "D"), Fish, "screen", "press H", "wait 2", "screen", "press H", "wait 2",
+            "screen", "press U", "wait 0.5", "screen");
         string list = o.After("press J").After("screen");
         Assert.Contains("Fish Jelly\n  QuestSheet/QuestObjectives: Gather Guppy: 0/3", list.Until("click"));
         Assert.Contains("SelectedQuestDescription: The Fisherman needs three guppies", list.After("click Fish Jelly"));
         string hud = o.After("click AcceptQuestButton").After("screen");
         Assert.Contains("QuestTracker/QuestStatus: Gather Guppy: 0/3", hud.Until("hold W"));
         Assert.Contains("QuestTracker/QuestStatus: Gather Guppy: 1/3", hud.After("release D").After("screen").Until("press H"));
-        string hidden = o.After("press H").After("press H").After("screen").Until("press H");
+        string hidden = o.After("press H").Until("press H");
         Assert.DoesNotContain("QuestTracker", hidden);
-        Assert.Contains("QuestTracker/QuestName: Fish Jelly", o.After("press H").After("press H").After("press H").Until("press U"));
+        Assert.DoesNotContain("HealthBar", hidden);
+        Assert.Contains("QuestTracker/QuestName: Fish Jelly", o.After("press H").After("press H").Until("press U"));
         Assert.Contains("QuestProgressLabel: Quest \"Fish Jelly\" Completed !", o.After("press U"));
     }
 
