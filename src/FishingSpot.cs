@@ -46,12 +46,7 @@ public class FishingSpot : Interactable
         }
 
         if (caught)
-        {
             Inventory.AddItem("Guppy", 1);
-            EventManager.TriggerEvent("OnFishingSuccess");
-        }
-
-        EventManager.TriggerEvent("OnFishingEnd");
 
         // Only from the overlay: showing the in-game screen over itself would hide it a second
         // later, and another screen opened meanwhile stays open.
