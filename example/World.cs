@@ -58,10 +58,10 @@ public static partial class Scenes
         zone.Add<warpZone>("onEnter", onEnter, "onExit", GameManager.WorldState.Exploration);
     }
 
-    // At the player's spot: the controller keeps the starting offset (here none) and looks from 50 above.
+    // 50 above the player: the controller keeps the starting offset on the ground (here none) and looks from 50 above.
     static void MapCamera(GameObject player)
     {
-        var map = Obj("Map Camera", player.transform.position);
+        var map = Obj("Map Camera", player.transform.position + V(0, 50, 0));
         map.transform.rotation = Quaternion.Euler(90, 0, 0);
         map.Add<Camera>();
         map.Add<MapPreviewCameraController>();

@@ -234,9 +234,8 @@ public class Crabiboss : MonoBehaviour, IDamageable
 
     void PlayMoove()
     {
-        // Both axes take the center's x as the lower bound, and radius is never assigned here, so
-        // it stays 0.
-        nextPos = new Vector3(UnityEngine.Random.Range(center.position.x, radius), transform.position.y, UnityEngine.Random.Range(center.position.x, radius));
+        // A random point within radius of the center on each axis.
+        nextPos = new Vector3(center.position.x + UnityEngine.Random.Range(-radius, radius), transform.position.y, center.position.z + UnityEngine.Random.Range(-radius, radius));
         isMoving = true;
     }
 
@@ -357,12 +356,11 @@ public class Crabiboss : MonoBehaviour, IDamageable
                 }
             }   
 
-        // OnTriggerEnter fires once per contact, so this spin damage is a single hit of 10 *
-        // deltaTime, not a damage rate.
+        // OnTriggerEnter fires once per contact, so the spin hits the player for 10 per contact.
         if (m_attackKingCrabiboss == AttackKingCrabiboss.SPIN)
             if (spining && other.gameObject.layer != 6)
                 if (other.gameObject.CompareTag("Player"))
-                    PlayerStat.Instance.IsHit(10 * Time.deltaTime);
+                    PlayerStat.Instance.IsHit(10);
     }
 
     void Spin()
@@ -432,7 +430,7 @@ public class Crabiboss : MonoBehaviour, IDamageable
         }
     }
 
-    float radius;
+    [SerializeField] float radius = 10;
     [SerializeField]Transform center;
     void SelectNewAttack()
     {

@@ -8,14 +8,16 @@ public class CursorRotation : MonoBehaviour
     [SerializeField]float rotateCursorSpeed;
     [SerializeField] private float amplitude = 0.5f;
     [SerializeField] private float frequency = 1f;
+    private float lastOffset;
     void Update()
     {
         // Rotation is per frame, not per second, so the speed depends on frame rate.
         transform.Rotate(0, rotateCursorSpeed, 0);
 
-        // The sine offset is added to the position each frame, so the real displacement builds up
-        // over a cycle rather than staying within amplitude.
+        // Only the change of the sine offset since the last frame is applied, so the marker stays
+        // within amplitude of its height.
         float y = Mathf.Sin(Time.time * frequency) * amplitude;
-        transform.position += Vector3.up * y;
+        transform.position += Vector3.up * (y - lastOffset);
+        lastOffset = y;
     }
 }

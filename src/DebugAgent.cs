@@ -21,8 +21,8 @@ public class DebugAgent : MonoBehaviour
     // Start is called before the first frame update
     IEnumerator Start()
     {
-        // Agents spawned after Start are never counted. timerPending is indexed in step with this
-        // array.
+        // Agents spawned after Start are never counted, and destroyed ones are skipped. timerPending
+        // is indexed in step with this array.
         ennemies = FindObjectsOfType<NavMeshAgent>();
         timerPending = new float[ennemies.Length];
         yield return null;
@@ -34,14 +34,14 @@ public class DebugAgent : MonoBehaviour
         for (int i = 0; i < ennemies.Length; i++)
         {
             // Adds up the total seconds each agent has spent waiting on a path. It is never reset.
-            if (ennemies[i].pathPending)
+            if (ennemies[i] && ennemies[i].pathPending)
                 timerPending[i] += Time.deltaTime;
         }
 
-        pendingCount = ennemies.Where(x => x.pathPending == true).Count();
-        hasPathCount = ennemies.Where(x => x.hasPath == true).Count();
-        invalidCount = ennemies.Where(x => x.pathStatus == NavMeshPathStatus.PathInvalid).Count();
-        completedCount = ennemies.Where(x => x.pathStatus == NavMeshPathStatus.PathComplete).Count();
-        partialCount = ennemies.Where(x => x.pathStatus == NavMeshPathStatus.PathPartial).Count();
+        pendingCount = ennemies.Where(x => x && x.pathPending == true).Count();
+        hasPathCount = ennemies.Where(x => x && x.hasPath == true).Count();
+        invalidCount = ennemies.Where(x => x && x.pathStatus == NavMeshPathStatus.PathInvalid).Count();
+        completedCount = ennemies.Where(x => x && x.pathStatus == NavMeshPathStatus.PathComplete).Count();
+        partialCount = ennemies.Where(x => x && x.pathStatus == NavMeshPathStatus.PathPartial).Count();
     }
 }

@@ -61,13 +61,13 @@ public class EnemyHealthBar : MonoBehaviour
 
         transform.LookAt(target);
 
-        // Only x and y count here, since the Vector3 positions convert to Vector2.
-        float currentDistance = Vector2.Distance(target.position, transform.position);
+        float currentDistance = Vector3.Distance(target.position, transform.position);
 
         // Alpha is 1 under FadingDistance and 0 beyond FadingDistance + FadingTreshold, and linear
         // in between. With 20 and 5, a distance of 22.5 gives 0.5.
         if (currentDistance < FadingDistance)
         {
+            isHidden = false;
             group.alpha = 1;
         }
         else if (currentDistance > FadingDistance + FadingTreshold)

@@ -138,6 +138,8 @@ public class Ennemies : MonoBehaviour, IDamageable
         //gestion couleur rouge sur le model de l'enemie qui vient de se faire hit
         if (isHit)
         {
+            // applyDamage resets timerHit, so it is 0 only on the first frame of each hit.
+            bool firstFrame = timerHit == 0;
             timerHit += Time.deltaTime;
             // The emission fades quadratically: at 0.25 s r = 0.5, so the color is 75% of
             // onHitColor; at 0.5 s it is black.
@@ -147,7 +149,7 @@ public class Ennemies : MonoBehaviour, IDamageable
             //le l'ennemie vient de se faire hit il slow en avancant
             m_agent.velocity = -transform.forward * 2;
 
-            if (canBeKnockback)
+            if (canBeKnockback && firstFrame)
             {
                 KnockBack();
                 if (!knobackChain)

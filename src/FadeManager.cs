@@ -21,11 +21,11 @@ public class FadeManager : MonoBehaviour
 
     /// <summary>
     /// Hidden for 1 s, then fades in at 0.2 alpha per second until 4 s (about 0.6), then fades out
-    /// at 0.5 per second. Updates stop after 5 s.
+    /// at 0.5 per second, gone by about 5.2 s. Updates stop after 6 s.
     /// </summary>
     private void TimerFadeText()
     {
-        if (timer < 5)
+        if (timer < 6)
         {
             timer += Time.deltaTime;
 

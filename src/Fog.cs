@@ -37,11 +37,9 @@ public class Fog : MonoBehaviour
             StartCoroutine(changeFogValue(3));
         }
     }
-    /// <summary>
-    /// This fires for any collider leaving the trigger, not only "fog"-tagged ones.
-    /// </summary>
     void OnTriggerExit(Collider other) 
     {
-        RenderSettings.fog = false;
+        if (other.gameObject.CompareTag("fog"))
+            RenderSettings.fog = false;
     }
 }

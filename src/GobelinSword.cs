@@ -16,12 +16,10 @@ public class GobelinSword : Ennemies
         m_hp = 20+5*(m_level-1);
         m_MaxTimerAttack = 2f;
         m_attackTimer = UnityEngine.Random.Range(0f, m_MaxTimerAttack);
-        // m_MaxSpecialTimer is still 0 here, so this draws 0; it gets its value of 7 two lines
-        // further down.
+        m_MaxSpecialTimer = 7f;
         m_SpecialTimer = UnityEngine.Random.Range(0f, m_MaxSpecialTimer);
         m_attackDamage = 5+2*(m_level-1);
         isAttacking = false;
-        m_MaxSpecialTimer = 7f;
         m_usingAttack=false;
         m_usingSpecial = false;
         m_SpecialAvailable = true;
@@ -45,9 +43,9 @@ public class GobelinSword : Ennemies
                 animator.SetTrigger("attackUlti");
             }
 
-            // The special ends once layer 0's current state has played through once; localBool
-            // keeps the trigger from firing again each frame.
-            if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
+            // The special ends once layer 0's current state has played through once, read from the
+            // frame after the trigger; localBool keeps the trigger from firing again each frame.
+            else if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
             {
                 m_SpecialAvailable = false;
                 m_usingSpecial = false;

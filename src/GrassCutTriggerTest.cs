@@ -13,7 +13,12 @@ public class GrassCutTriggerTest : MonoBehaviour
     {
         testCutting = GetComponent<TestCutting>();
         playerController = FindObjectOfType<PlayerController>();
-        SceneManager.activeSceneChanged += (scene, mode) => { OnSceneChanged(scene, mode); };
+        SceneManager.activeSceneChanged += OnSceneChanged;
+    }
+
+    private void OnDestroy()
+    {
+        SceneManager.activeSceneChanged -= OnSceneChanged;
     }
 
     private void OnSceneChanged(Scene old, Scene current)

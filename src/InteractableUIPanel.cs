@@ -45,13 +45,13 @@ public class InteractableUIPanel : MonoBehaviour
 
         transform.LookAt(target);
 
-        // The distance uses only the x and y of both positions.
-        float currentDistance = Vector2.Distance(target.position, transform.position);
+        float currentDistance = Vector3.Distance(target.position, transform.position);
 
         // The panel is fully visible under 10 and hidden beyond 15, fading linearly in between:
         // 12.5 gives alpha 0.5.
         if (currentDistance < FadingDistance)
         {
+            isHidden = false;
             group.alpha = 1;
         }
         else if (currentDistance > FadingDistance + FadingTreshold)

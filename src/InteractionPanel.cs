@@ -21,7 +21,9 @@ public class InteractionPanel : MonoBehaviour
     {
         // Only the camera's yaw is copied, so the panel stays upright.
         transform.rotation = Quaternion.Euler(0, Camera.main.transform.rotation.eulerAngles.y, 0);
-        distanceToPlayer = Vector2.Distance(playerTransform.position, transform.position);
+        // Measured on the ground (x and z), so the panel's height above its anchor does not count.
+        distanceToPlayer = Vector2.Distance(new Vector2(playerTransform.position.x, playerTransform.position.z),
+            new Vector2(transform.position.x, transform.position.z));
         // Lerp clamps, so the panel is fully opaque up to 2.5 and fades linearly to 0 at 5. For
         // example, 3.75 gives 0.5, and anything beyond 5 is already 0.
         if (distanceToPlayer > 7.5f)

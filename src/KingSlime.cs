@@ -201,7 +201,7 @@ public class KingSlime : MonoBehaviour, IDamageable
 
         posWayPoint = m_wayPoint[index].position;
         Vector3 dir = m_playerTarget.position - transform.position;
-        Quaternion rotDir = Quaternion.LookRotation(new Vector3(posWayPoint.x, 0, posWayPoint.z));
+        Quaternion rotDir = Quaternion.LookRotation(new Vector3(posWayPoint.x - transform.position.x, 0, posWayPoint.z - transform.position.z));
         transform.rotation = rotDir;
         isMoving = true;
     }

@@ -19,7 +19,7 @@ public class MapPreviewCameraController : MonoBehaviour
 
         // The starting offset from the player is kept, so the camera follows the player at that
         // offset.
-        mapPosition = transform.position - player.position;
+        mapPosition = new Vector2(transform.position.x - player.position.x, transform.position.z - player.position.z);
     }
 
     void Update()

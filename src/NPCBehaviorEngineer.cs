@@ -115,7 +115,8 @@ public class NPCBehaviorEngineer : MonoBehaviour
             currentState = State.Wandering;
             agent.isStopped = false;
             // Called directly so wandering resumes on the same frame the player leaves.
-            HandleWandering();
+            if (!isPausing)
+                HandleWandering();
         }
     }
 

@@ -137,7 +137,8 @@ public class NPCBehaviorFisherman : MonoBehaviour
             agent.isStopped = false;
             // Resumes wandering at once on the frame the player leaves, instead of waiting for the
             // next Update.
-            HandleWandering();
+            if (!isPausing)
+                HandleWandering();
         }
     }
 

@@ -78,6 +78,7 @@ public class NPCBehaviorMayor : MonoBehaviour
         else
         {
             animator.SetBool("withRabbit", false);
+            animator.SetBool("isIdle", false);
             // Movement resumes only when leaving Idle; other states keep their own agent state.
             if (currentState == State.Idle)
             {
@@ -170,7 +171,8 @@ public class NPCBehaviorMayor : MonoBehaviour
             currentState = State.Wandering;
             agent.isStopped = false;
             // Picks the next step right away instead of waiting for the next Update.
-            HandleWandering();
+            if (!isPausing)
+                HandleWandering();
         }
     }
 

@@ -216,14 +216,15 @@ public class NPCBehaviorVillager : MonoBehaviour, IDamageable
         agent.SetDestination(safePosition); // Calcule le trajet du villageois en fuite
         animator.SetBool("isRunning", true);
 
-        // Boucle de surveillance du stuck
-        while (Vector3.Distance(transform.position, mayorTransform.position) > 2f)
+        // Boucle de surveillance du stuck, until the villager is near the mayor or has reached the safe point
+        while (Vector3.Distance(transform.position, mayorTransform.position) > 2f
+               && (agent.pathPending || agent.remainingDistance > agent.stoppingDistance))
         {
             // Vérifiez si l'agent est bien en mouvement
             if (agent.pathPending || agent.remainingDistance > agent.stoppingDistance)
             {
-                // Défini une vitesse minimale pour détecter le blocage
-                if (agent.velocity.sqrMagnitude < minMoveSpeed)
+                // Défini une vitesse minimale pour détecter le blocage, once the path is computed
+                if (!agent.pathPending && agent.velocity.sqrMagnitude < minMoveSpeed)
                 {
                     // Trouver une nouvelle destination valide
                     safePosition = GetValidNavMeshPosition(GetSafePositionNearMayor(mayorTransform.position));

@@ -116,9 +116,9 @@ public class PatrolManager : MonoBehaviour
         center = returnCenterPoint();
         if((m_player.transform.position - center).magnitude >= m_rangeChase)
         {
-            // This is called once per active member each frame, so the shared timer runs down N
-            // times faster with N members alive.
-            m_timerChase -= Time.deltaTime;
+            // This is called once per active member each frame, so each call takes its share of the
+            // frame and the shared timer runs down at one second per second.
+            m_timerChase -= Time.deltaTime / patrol.FindAll(e => e.isActiveAndEnabled).Count;
             if(m_timerChase <= 0)
             {
                 isAttacking = false;
@@ -147,11 +147,12 @@ public class PatrolManager : MonoBehaviour
     private void MooveWander(Ennemies _ennemies)
     {
         // Slot offsets of 2 units on a circle keep members from all taking the same point; the
-        // random centre is still shared by none, since each member samples its own.
+        // random centre is still shared by none, since each member samples its own. Waypoint
+        // patrols wander around the current waypoint.
         float angle = (float)patrol.IndexOf(_ennemies) / (float)patrol.Count;
         float radianAngle = angle * Mathf.PI * 2; // Convertir l'angle en radians
         Vector3 offset = new Vector3(Mathf.Cos(radianAngle) * offsetwander, 0, Mathf.Sin(radianAngle)* offsetwander);
-        Vector3 newLocation = NavMeshUtils.RandomNavSphere(m_patrollStart.position, m_wanderRadius, -1) + offset;
+        Vector3 newLocation = NavMeshUtils.RandomNavSphere(isRAndomMovement ? m_patrollStart.position : m_WanderPos, m_wanderRadius, -1) + offset;
         _ennemies.m_agent.SetDestination(newLocation);
     }
 

@@ -90,8 +90,7 @@ public class PlayerSpell : MonoBehaviour
             {
                 if (PlayerSkillTree.Instance.skills["Archangel"].isUnlocked)
                 {
-                    // Stopping by name only affects coroutines started by name, and ArchangeDelay
-                    // is started by reference.
+                    // Stopping by name reaches ArchangeDelay, which is started by name.
                     StopCoroutine("ArchangeDelay");
 
                     canCastArchange = true;
@@ -305,16 +304,18 @@ public class PlayerSpell : MonoBehaviour
     private System.Collections.IEnumerator Archange()
     {
         canCastArchange = false;
-        // Raises the magic the player has when casting by half and gives it back when the buff ends.
+        // Raises the magic the player has when casting by half and takes that half back when the buff
+        // ends, so magic gained meanwhile stays.
         initialMagie = PlayerStat.Instance.magic;
+        float boost = initialMagie * 0.5f;
         PlayerStat.Instance.magic = initialMagie * 1.5f;
         archangeParticles.Play();
 
         yield return new WaitForSeconds(5);
 
-        PlayerStat.Instance.magic = initialMagie;
+        PlayerStat.Instance.magic -= boost;
 
-        StartCoroutine(ArchangeDelay());
+        StartCoroutine("ArchangeDelay");
     }
 
     private System.Collections.IEnumerator ArchangeDelay()
@@ -338,7 +339,7 @@ public class PlayerSpell : MonoBehaviour
         PlayerStat.Instance.ImmunityIsActive = false;
         invicibilityBubble.SetActive(false);
 
-        StartCoroutine(ImmunityDelay());
+        StartCoroutine("ImmunityDelay");
     }
 
     private System.Collections.IEnumerator ImmunityDelay()

@@ -69,9 +69,9 @@ public class PlayerStat : MonoBehaviour
     {
         if (Instance != null)
         {
-            // Destroys only this component on a duplicate, and stops before the regen coroutines
-            // or the scene hook are set up.
-            Destroy(this);
+            // Destroys the duplicate's object, and stops before the regen coroutines or the scene
+            // hook are set up.
+            Destroy(gameObject);
             return;
         }
         else

@@ -11,7 +11,7 @@ public class PlayerTarget : MonoBehaviour
     private CinemachineTargetGroup targetGroupe;
 
     /// <summary>
-    /// Lock radius; the 15 used in Update to drop the lock does not read this field.
+    /// Lock radius, within which an enemy is locked and beyond which the lock is dropped.
     /// </summary>
     [SerializeField]
     private int raduisTargetFocus = 15;
@@ -54,8 +54,8 @@ public class PlayerTarget : MonoBehaviour
         {
             cursorSpawn.transform.position = currentEnemie.transform.position + new Vector3(0, sizeOfTarget + 0.2f, 0);
 
-            // Drops the lock once the enemy is more than 15 units away.
-            if (Vector3.Distance(transform.position, currentEnemie.transform.position) > 15)
+            // Drops the lock once the enemy is beyond the lock radius.
+            if (Vector3.Distance(transform.position, currentEnemie.transform.position) > raduisTargetFocus)
             {
                 EventManager.TriggerEvent("RemoveFromTargetGroupe");
             }

@@ -25,6 +25,9 @@ public class ShotBoue : MonoBehaviour
 
     private void OnDestroy()
     {
+        // A scene unloading or the game quitting destroys the shot too; no effect then.
+        if (!gameObject.scene.isLoaded)
+            return;
         // Runs on every destroy, both timeout and hit, so each shot leaves an effect that removes
         // itself after timerFx.
         Destroy(Instantiate(vfxShotPrefab, transform.position, Quaternion.identity), timerFx);

@@ -224,7 +224,8 @@ public class UIController : MonoBehaviour
             fishingScreen,
             bossIntro
         };
-        screenTransition[dialogBox] = new List<UIScreen> { inGameUI };
+        // The merchant's dialog opens the shop.
+        screenTransition[dialogBox] = new List<UIScreen> { inGameUI, shop };
         screenTransition[inventory] = new List<UIScreen> { inGameUI, questBoard, skillTree, mapUI };
         screenTransition[mapUI] = new List<UIScreen> { inGameUI, inventory, questBoard, skillTree };
         screenTransition[questBoard] = new List<UIScreen> { inGameUI, inventory, skillTree, mapUI };
@@ -259,16 +260,17 @@ public class UIController : MonoBehaviour
 
         // During a transition the request is only queued, and a screen already waiting is not
         // queued a second time.
-        if (isScreenTransitioning && !requestedScreens.Contains(screen))
+        if (isScreenTransitioning)
         {
-            requestedScreens.Push(screen);
+            if (!requestedScreens.Contains(screen))
+                requestedScreens.Push(screen);
             return;
         }
 
 
         // Check if we transition to this screen is possible
-        if (currentScreen != null && !screenTransition.ContainsKey(currentScreen) &&
-            !screenTransition[currentScreen].Contains(screen))
+        if (currentScreen != null && (!screenTransition.ContainsKey(currentScreen) ||
+            !screenTransition[currentScreen].Contains(screen)))
             return;
 
 
@@ -561,11 +563,11 @@ public class UIController : MonoBehaviour
         if (Instance.currentScreen == null)
             return;
 
-        Instance.currentScreen.OnScreenDisabled();
+        UIScreen screen = Instance.currentScreen;
+        screen.OnScreenDisabled();
 
-        // The lambda reads currentScreen again after 1000 ms, so if the screen changes in that
-        // time the new one is hidden instead.
-        Instance.currentScreen.schedule.Execute(() => Instance.currentScreen.style.display = DisplayStyle.None)
+        // The screen that was current is hidden after 1000 ms, even if another is current by then.
+        screen.schedule.Execute(() => screen.style.display = DisplayStyle.None)
             .StartingIn(1000);
     }
 

@@ -121,6 +121,7 @@ public class UIScreen : VisualElement
                 EventManager.RemoveListener(keyValuePair.Key, callback);
             }
         }
+        eventList.Clear();
     }
 
 
@@ -144,7 +145,7 @@ public class UIScreen : VisualElement
 
     public bool IsVisible()
     {
-        return style.display == DisplayStyle.Flex;
+        return style.display != DisplayStyle.None;
     }
 
     public new class UxmlFactory : UxmlFactory<UIScreen, UxmlTraits>

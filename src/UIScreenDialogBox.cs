@@ -168,10 +168,11 @@ public class UIScreenDialogBox : UIScreen
 
 
         // Hiding is delayed one second so the closing animation can finish before display becomes
-        // None.
+        // None, unless the box has been shown again by then.
         schedule.Execute(() =>
         {
-            this.style.display = DisplayStyle.None;
+            if (UIController.Instance.currentScreen != this)
+                this.style.display = DisplayStyle.None;
         }).StartingIn(1000);
 
         UIController.PlayCloseMenuSound();
@@ -351,9 +352,11 @@ public class UIScreenDialogBox : UIScreen
         choicePanel.container.Clear();
         choicePanel.choices.Clear();
         choicePanel.container.AddToClassList("PanelComeFromRight");
+        // The panel stays if new choices were added by then.
         schedule.Execute(() =>
         {
-            choicePanel.container.style.display = DisplayStyle.None;
+            if (choicePanel.choices.Count == 0)
+                choicePanel.container.style.display = DisplayStyle.None;
         }).StartingIn(1000);
 
     }

@@ -213,7 +213,7 @@ public class UIScreenFishingGame : UIScreen
 
         startLabel.RemoveFromClassList("StartLabelOut");
         // The out class is removed so the next ShowStartLabel begins from the entry state.
-        startLabel.AddToClassList("StartLabel");
+        startLabel.AddToClassList("StartLabelIn");
 
     }
 

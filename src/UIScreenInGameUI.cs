@@ -223,7 +223,7 @@ public class UIScreenInGameUI : UIScreen
         // Hiding fades the tracker first, then starts fading the bars at 500ms, and removes them
         // from layout at 1000ms and 1500ms. Showing brings the bars back first and the tracker
         // 500ms later.
-        if (questTracker.questTracker.style.display == DisplayStyle.Flex)
+        if (questTracker.questTracker.style.display != DisplayStyle.None)
         {
             questTracker.questTracker.AddToClassList("FadeOut");
             questTracker.questTracker.schedule.Execute(() =>
@@ -803,6 +803,6 @@ public class UIScreenInGameUI : UIScreen
         public VisualElement manaPotion;
     }
 
-    public new class UxmlFactory : UxmlFactory<UIScreenDialogBox, UxmlTraits> { }
+    public new class UxmlFactory : UxmlFactory<UIScreenInGameUI, UxmlTraits> { }
     public new class UxmlTraits : VisualElement.UxmlTraits { }
 }

@@ -129,9 +129,10 @@ public class UIScreenInventory : UIScreen
 
         UIController.PlayCloseMenuSound();
         // The slide-out starts 100 ms after closing and the element is hidden at 1100 ms, leaving
-        // about one second for the transition to play before display becomes None.
+        // about one second for the transition to play before display becomes None; a screen
+        // reopened by then stays.
         schedule.Execute(() => screen.AddToClassList("PopFromBottom")).StartingIn(100);
-        schedule.Execute(() => style.display = DisplayStyle.None).StartingIn(1100);
+        schedule.Execute(() => { if (UIController.Instance.currentScreen != this) style.display = DisplayStyle.None; }).StartingIn(1100);
     }
     #endregion
 
@@ -179,10 +180,6 @@ public class UIScreenInventory : UIScreen
         // take no slot.
         foreach (var (item, quantity) in items)
         {
-            // Reads the slot before the skips below, so more items than slots throws even when the
-            // surplus entries are gold or null.
-            var slot = inventorySlots[index];
-
             if (item == null)
                 continue;
 
@@ -193,6 +190,8 @@ public class UIScreenInventory : UIScreen
                 coins += quantity;
                 continue;
             }
+
+            var slot = inventorySlots[index];
 
             var itemPreview = slot.Q<VisualElement>("ItemPreview");
             itemPreview.style.backgroundImage = Background.FromTexture2D(item.Icon);

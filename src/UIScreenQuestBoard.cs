@@ -137,6 +137,7 @@ public class UIScreenQuestBoard : UIScreen
     {
         // Clears the visual list before rebuilding so quests are not shown twice.
         questList.Clear();
+        questDatas.Clear();
         InitQuestList();
     }
 

@@ -47,10 +47,11 @@ public class UIScreenSettings : UIScreen
         UIController.PlayCloseMenuSound();
         this.AddToClassList("FX_MenuBounceFromLeft");
         // Display stays Flex until the slide-out finishes, otherwise the screen would vanish
-        // instantly.
+        // instantly; a screen reopened by then stays.
         schedule.Execute((TimerState ev) =>
         {
-            this.style.display = DisplayStyle.None;
+            if (UIController.Instance.currentScreen != this)
+                this.style.display = DisplayStyle.None;
         }).StartingIn(1000);
     }
 

@@ -95,10 +95,12 @@ public class UIScreenShopUI : UIScreen
     public override void OnScreenEnabled()
     {
         base.OnScreenEnabled();
-        // Pause and shop sounds are delayed 400 ms, while the player is hidden at once.
+        // Pause and shop sounds are delayed 400 ms, while the player is hidden at once; a shop closed
+        // by then does not pause.
         schedule.Execute(() =>
         {
-            GameManager.SetState(GameManager.States.Paused);
+            if (UIController.Instance.currentScreen == this)
+                GameManager.SetState(GameManager.States.Paused);
             UIController.PlayOpenMenuSound();
             UIController.PlayShopEntered();
             UIController.PlayShopEnteredVoice();
@@ -127,14 +129,15 @@ public class UIScreenShopUI : UIScreen
         EventManager.TriggerEvent("OnShopClosed");
 
         // Pop-out starts after 100 ms; display is set to None at 1100 ms so the pop-out has about
-        // a second to play.
+        // a second to play, unless the shop was reopened by then.
         schedule.Execute(() =>
         {
             screen.AddToClassList("PopFromBottom");
         }).StartingIn(100);
         schedule.Execute(() =>
         {
-            this.style.display = DisplayStyle.None;
+            if (UIController.Instance.currentScreen != this)
+                this.style.display = DisplayStyle.None;
         }).StartingIn(1100);
     }
 

@@ -71,9 +71,9 @@ public class UIScreenSkillTree : UIScreen
 
     ~UIScreenSkillTree()
     {
-        skillDescription.unlockButton.UnregisterCallback<ClickEvent>(UnlockSelectedSkill);
+        skillDescription.unlockButton?.UnregisterCallback<ClickEvent>(UnlockSelectedSkill);
 
-        foreach (AutoButton skill in skillList)
+        foreach (AutoButton skill in skillList ?? new List<AutoButton>())
         {
             skill.UnregisterCallback<ClickEvent>(OnSkillSelected);
         }
@@ -127,7 +127,7 @@ public class UIScreenSkillTree : UIScreen
         UIController.PlayCloseMenuSound();
 
         // Re-adding PopFromBottom starts the slide-out. Display becomes None a second later so the
-        // transition can play before the element leaves the layout.
+        // transition can play before the element leaves the layout, unless it was reopened by then.
         schedule.Execute(() =>
         {
             screen.AddToClassList("PopFromBottom");
@@ -136,7 +136,8 @@ public class UIScreenSkillTree : UIScreen
 
         schedule.Execute(() =>
         {
-            style.display = DisplayStyle.None;
+            if (UIController.Instance.currentScreen != this)
+                style.display = DisplayStyle.None;
 
         }).StartingIn(1100);
     }
@@ -506,7 +507,7 @@ public class UIScreenSkillTree : UIScreen
             return;
         }
 
-        unlockAll.RegisterCallback<MouseOutEvent>((ev) =>
+        unlockAll.RegisterCallback<MouseOverEvent>((ev) =>
         {
             UIController.PlayOverSound();
         });

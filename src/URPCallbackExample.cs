@@ -31,7 +31,8 @@ public class URPCallbackExample : MonoBehaviour
         buffer.Release();
 
         // Setup culling
-        camera.TryGetCullingParameters(out var cullingParameters);
+        if (!camera.TryGetCullingParameters(out var cullingParameters))
+            return;
         var cullingResults = context.Cull(ref cullingParameters);
 
         // Setup Camera Properties and View-Projection Matrix ( + also adds _WorldSpaceCameraPose and Screen params)

@@ -14,7 +14,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { this.handle = handle; }
         public string name => SceneManager.loaded.TryGetValue(handle, out var s) ? s.name : null;
         public int buildIndex => SceneManager.loaded.TryGetValue(handle, out var s) ? s.index : -1;
-        public bool isLoaded => SceneManager.loaded.ContainsKey(handle) && handle > 0 && (handle == SceneManager.activeHandle);
+        public bool isLoaded => SceneManager.loaded.ContainsKey(handle) && handle > 0 && (handle == SceneManager.activeHandle)
+                                && handle != SceneManager.unloadingHandle;
         public bool IsValid() => SceneManager.loaded.ContainsKey(handle);
         public GameObject[] GetRootGameObjects()
         {
@@ -31,6 +32,8 @@ namespace UnityEngine.SceneManagement
     {
         internal const int DontDestroyHandle = -1;
         internal static int activeHandle;
+        // The scene whose objects are being destroyed by a load: no longer loaded for them.
+        internal static int unloadingHandle;
         static int nextHandle;
         static readonly List<(string name, int index, Action build)> registry = new List<(string, int, Action)>();
         internal static readonly Dictionary<int, (string name, int index)> loaded = new Dictionary<int, (string, int)>
@@ -67,8 +70,10 @@ namespace UnityEngine.SceneManagement
                 var next = toLoad.Value;
                 toLoad = null;
                 Scene old = GetActiveScene();
+                unloadingHandle = old.handle;
                 foreach (GameObject g in Engine.objects.Where(g => g && g.transform.parent == null && !g.asset && g.sceneHandle != DontDestroyHandle).ToList())
                     Engine.DestroyNow(g);
+                unloadingHandle = 0;
                 Engine.invokes.RemoveAll(i => !i.owner);
                 if (loaded.Remove(old.handle)) sceneUnloaded?.Invoke(old);
                 int handle = ++nextHandle;

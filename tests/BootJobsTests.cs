@@ -9,7 +9,8 @@ public class BootJobsTests
     [Fact]
     public void BootShowsTheTitleWithMenuMusicAndTheStudioTextFading()
     {
-        string output = GameRun.Play("wait 0.9", "objects", "wait 2.1", "objects", "screen", "wait 2", "objects");
+        string output = GameRun.Play("wait 0.9", "objects", "wait 2.1", "objects", "screen", "wait 2", "objects", "press I", "wait 1",
+            "screen");
         Assert.Matches("(?s)\\[Scene\\] Loading.*\\[Scene\\] TutoIsland", output);
         string title = output.After("wait 0.9");
         Assert.Contains("[Wwise] Load bank Main", output);
@@ -23,6 +24,8 @@ public class BootJobsTests
         Assert.Contains("TextMeshProUGUI alpha=0.1", output.After("wait 2"));
         Assert.Contains("live=Virtual Camera Start", output.After("wait 2.1").Until("screen"));
         Assert.Contains("UIScreenMainMenu/PressKey: Press Enter to start", output.After("screen"));
+        // The title leads only to the game and the settings: the inventory key does nothing there.
+        Assert.DoesNotContain("UIScreenInventory", output.After("press I"));
     }
 
     [Fact]

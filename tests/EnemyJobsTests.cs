@@ -105,17 +105,20 @@ public class EnemyJobsTests
         (distance / 5).ToString("0.00", CultureInfo.InvariantCulture) + "\nrelease " + key;
 
     // Walks up to the nearest standing one of the named enemies, backs off to face it and strikes, until all have fallen.
-    static string Hunt(Session session, string name, int count)
+    static string Hunt(Session session, string name, int count) =>
+        Hunt(session, Enumerable.Range(0, count).Select(n => name + n).ToArray(), n => "Post deathSound on " + n);
+
+    static string Hunt(Session session, string[] names, System.Func<string, string> fallen)
     {
         string log = "";
         for (int i = 0; i < 30; i++)
         {
-            var standing = Enumerable.Range(0, count).Where(n => !log.Contains("Post deathSound on " + name + n)).ToList();
+            var standing = names.Where(n => !log.Contains(fallen(n))).ToList();
             if (standing.Count == 0) break;
             string objects = session.Do("press V", "objects");
             log += objects;
             Vector3 player = Where(objects, "Player");
-            Vector3 to = standing.Select(n => Where(objects, name + n)).OrderBy(p => (p - player).magnitude).First() - player;
+            Vector3 to = standing.Select(n => Where(objects, n)).OrderBy(p => (p - player).magnitude).First() - player;
             bool alongX = Mathf.Abs(to.x) > Mathf.Abs(to.z);
             float d = alongX ? to.x : to.z, side = alongX ? to.z : to.x;
             string toward = alongX ? (d > 0 ? "D" : "A") : (d > 0 ? "W" : "S"), away = alongX ? (d > 0 ? "A" : "D") : (d > 0 ? "S" : "W");
@@ -161,7 +164,7 @@ public class EnemyJobsTests
     // ---- Rules
 
     [Fact]
-    public void HitsKnockASlimeBackThroughTheChainThenNotForTwoSecondsThenAgain()
+    public void EachHitKnocksASlimeBackOnceNotOnEveryFrameOfItsHitWindow()
     {
         // Up to the tutorial's slimes, until one stands in reach; strikes at 0 s, 1.4 s (chain over at 0.8) and 3.2 s.
         string[] hit = { "objects", "press Mouse0", "wait 0.4", "objects" };
@@ -169,10 +172,11 @@ public class EnemyJobsTests
             .Concat(hit).Append("wait 1").Concat(hit).Append("wait 1.4").Concat(hit).ToArray());
         string[] seen = Regex.Split(output, "> objects\n").Skip(1).ToArray();
         float Gap(string o) => (Where(o, "Slime0") - Where(o, "Player")).magnitude;
-        // Knocked back it flies off at 4 m/s; immune, only the hit's own slowdown backs it off at 2 m/s.
+        // The knockback's push lasts 0.05 s once per hit, so knocked back or immune, the hit's own slowdown (2 m/s
+        // for 0.5 s) backs it off by under a metre; a push restarted on every frame of the window would fly it off at 4 m/s.
         var pushes = Enumerable.Range(0, 3).Select(i => Gap(seen[2 * i + 1]) - Gap(seen[2 * i])).ToArray();
         Assert.Equal(3, Count(output, "Post hitSound on Slime0"));
-        Assert.True(pushes[0] > 1.2f && pushes[1] < 1f && pushes[1] > 0.4f && pushes[2] > 1.2f, string.Join(" ", pushes));
+        Assert.All(pushes, p => Assert.InRange(p, 0.4f, 1f));
     }
 
     [Fact]
@@ -215,23 +219,27 @@ public class EnemyJobsTests
     [Fact]
     public void CrabibossCyclesItsAttacksAndItsDeathPlaysItsTimelineAndEndsTheFight()
     {
-        string output = Play(Portal("D"), "screen", "press Keypad0", "wait 1.5", "screen", "press Keypad2", "press Keypad3", "press Keypad1",
-            "wait 1.5", "screen", "press Keypad0", "wait 17", "objects", "hold W", "wait 1", "release W", "press V", "press Mouse0",
-            "wait 0.3", "press Mouse0", "wait 0.3", "objects", "wait 1.5", "screen");
+        using var session = new Session();
+        string output = session.Do(Portal("D").Concat(new[] { "screen", "press Keypad0", "wait 1.5", "screen", "press Keypad2",
+            "press Keypad3", "press Keypad1", "wait 1.5", "screen", "press Keypad0", "wait 17", "objects" }).ToArray());
+        // The boss roams the arena between its attacks, so it is hunted down.
+        output += Hunt(session, new[] { "Crabiboss" }, n => "[Log] isDead != isDead") + session.Do("objects", "wait 1.5", "screen");
         Assert.Contains("[Scene] Boss2", output);
         Assert.Contains("UIScreenInGameUI/Name: Crabiboss", output.Until("press Keypad0"));
+        // Its spin reaches the player on arrival: one hit of 10.
+        Assert.Contains("HealthBar/Number: 90/100", output.Until("press Keypad0"));
         Assert.Contains("UIScreenInGameUI/Name: Boss", output.After("wait 1.5").Until("press Keypad2"));
         Assert.DoesNotContain("Name: Boss", output.After("press Keypad1").Until("press Keypad0"));
         string cycle = output.Until("wait 17").Substring(output.IndexOf("[Scene] Boss2")) + output.After("wait 17").Until("objects");
         Assert.True(cycle.IndexOf("Post SpinBoss") < cycle.IndexOf("[Log] charge"));
         Assert.True(cycle.IndexOf("[Log] charge") < cycle.IndexOf("[Log] bubble"));
         Assert.Contains("[Wwise] Post rockBoss on Rock(Clone)", cycle);
-        Assert.Contains("[Log] isDead != isDead", output.After("press V"));
-        string dead = output.After("press V").After("objects");
+        Assert.Contains("[Log] isDead != isDead", output.After("wait 17"));
+        string dead = output.Substring(output.IndexOf("[Log] isDead != isDead")).After("objects");
         Assert.Matches(@"Crabiboss \(.*speed=0\n", dead);
         Assert.Contains("TimeLineDeath (", dead);
         // The death timeline's second enable destroys the start timeline.
-        Assert.Contains("TimeLineStart (", output.After("wait 17").Until("hold W"));
+        Assert.Contains("TimeLineStart (", output.After("wait 17").Until("press V"));
         Assert.DoesNotContain("TimeLineStart (", dead);
         Assert.DoesNotContain("Name: Boss", output.After("wait 1.5").After("wait 1.5").After("wait 1.5"));
     }
@@ -245,11 +253,30 @@ public class EnemyJobsTests
         var picks = Enumerable.Range(0, 60).Select(i => { select.Invoke(king, null); return attack.GetValue(king).ToString(); }).ToList();
         Assert.All(picks.Zip(picks.Skip(1)), p => Assert.NotEqual(p.First, p.Second));
         Assert.Equal(new[] { "JUMP", "SHOT1", "SHOT2", "ZONE" }, picks.Distinct().OrderBy(p => p));
+        // Off to a waypoint, it faces the way to it.
+        const BindingFlags hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+        king.transform.position = new Vector3(10, 0, 0);
+        var waypoint = new GameObject("Waypoint").transform;
+        waypoint.position = new Vector3(10, 0, 10);
+        typeof(KingSlime).GetField("m_wayPoint", hidden).SetValue(king, new System.Collections.Generic.List<Transform> { waypoint });
+        typeof(KingSlime).GetField("m_playerTarget", hidden).SetValue(king, waypoint);
+        typeof(KingSlime).GetMethod("PlayMoove", hidden).Invoke(king, null);
+        Assert.True((king.transform.forward - Vector3.forward).magnitude < 0.01f);
 
         var crab = StandIn.Prefab("Crabiboss").AddComponent<Crabiboss>();
         select = typeof(Crabiboss).GetMethod("SelectNewAttack", BindingFlags.Instance | BindingFlags.NonPublic);
         attack = typeof(Crabiboss).GetField("m_attackKingCrabiboss", BindingFlags.Instance | BindingFlags.NonPublic);
         var cycle = Enumerable.Range(0, 8).Select(i => { select.Invoke(crab, null); return attack.GetValue(crab).ToString(); });
         Assert.Equal("SPIN CHARGE BUBBLE SANDZONE SPIN CHARGE BUBBLE SANDZONE", string.Join(" ", cycle));
+
+        // Between attacks it moves to points around the arena's centre, on every side of it.
+        var centre = new GameObject("Centre").transform;
+        centre.position = new Vector3(5, 0, 5);
+        typeof(Crabiboss).GetField("center", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(crab, centre);
+        MethodInfo move = typeof(Crabiboss).GetMethod("PlayMoove", BindingFlags.Instance | BindingFlags.NonPublic);
+        FieldInfo next = typeof(Crabiboss).GetField("nextPos", BindingFlags.Instance | BindingFlags.NonPublic);
+        var points = Enumerable.Range(0, 20).Select(i => { move.Invoke(crab, null); return (Vector3)next.GetValue(crab) - centre.position; }).ToList();
+        Assert.All(points, p => Assert.True(Mathf.Abs(p.x) <= 10 && Mathf.Abs(p.z) <= 10));
+        Assert.True(points.Any(p => p.x < 0) && points.Any(p => p.x > 0) && points.Any(p => p.z < 0) && points.Any(p => p.z > 0));
     }
 }

@@ -93,7 +93,8 @@ public class PlayerJobsTests
             "wait 3.1; press Alpha1; wait 0.6; screen; wait 0.4; press Alpha3; wait 0.1; objects; press K; wait 1;",
             "screen; press K; wait 1.5; press Alpha4; wait 0.1; objects; wait 5; screen; hold LeftControl;",
             "press Alpha3; press Alpha4; release LeftControl; wait 0.1; screen; hold Mouse1; wait 0.2;",
-            "press Alpha5; wait 0.1; objects; screen");
+            "press Alpha5; wait 0.1; objects; screen; release Mouse1; wait 1; press Alpha3; wait 0.1; hold LeftControl;",
+            "press Alpha3; release LeftControl; press Alpha3; wait 5.5; press K; wait 1; screen");
         Has(output.After("press Alpha2").Until("press Alpha1"), "Post Spin on Player", "hitSound on Slime");
         string doubled = output.After("press Alpha1");
         Assert.Equal(2, Regex.Matches(doubled.Until("screen"), "fireBallEvent").Count);
@@ -105,19 +106,23 @@ public class PlayerJobsTests
         string cooling = output.After("wait 5");
         Has(cooling.Until("hold LeftControl"), "Skill03/CDLabel: 5", "Skill04/CDLabel: 5");
         Assert.DoesNotMatch("Skill0[34]/CDLabel", cooling.After("release LeftControl").Until("hold Mouse1"));
-        Has(output.After("press Alpha5"), "Slash(Clone)", "Skill05/CDLabel: 2.9");
+        Has(output.After("press Alpha5").Until("release Mouse1"), "Slash(Clone)", "Skill05/CDLabel: 2.9");
+        // A buff cast again during the first, its cooldown reset: each takes back only its own raise.
+        Assert.Contains("Mag Atk : 15 |", output.After("wait 5.5"));
     }
 
     [Fact]
     public void SkillTreeStatusUnlockAndUnlockAll()
     {
         string output = Play("press K; wait 1; click Damage; wait 0.3; screen; click Unlock; wait 0.3; screen;",
-            "click LifeTrade; wait 0.3; screen; click UnlockAll; wait 0.3; screen");
+            "click LifeTrade; wait 0.3; screen; click UnlockAll; wait 0.3; screen; press K; wait 1.06; press K; wait 1; screen");
         Has(output.After("click Damage").Until("click Unlock"), "Damage : | Increase damage", "NewStatsLabel:  | + 5",
             "UnlockButton: Unlock");
         Has(output.After("click Unlock").Until("click LifeTrade"), "Phys Atk : 10", "Skill already unlocked", "Point : 49");
         Assert.Contains("Unlock previous skills first", output.After("click LifeTrade"));
-        Has(output.After("click UnlockAll"), "Phys Atk : 15 | Mag Atk : 15 | Health : 175", "Mana Regen : 11", "Point : 49");
+        Has(output.After("click UnlockAll").Until("press K"), "Phys Atk : 15 | Mag Atk : 15 | Health : 175", "Mana Regen : 11", "Point : 49");
+        // Closed and opened again as soon as the keys answer, it stays open.
+        Assert.Contains("[Screen] UIScreenSkillTree", output.After("wait 1.06").After("screen"));
     }
 
     [Fact]

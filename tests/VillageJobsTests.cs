@@ -46,6 +46,8 @@ public class VillageJobsTests
             "screen", "press Return", "wait 0.3", "screen", "press Return", "wait 0.1", "press Return", "wait 1.5", "press E",
             "wait 1", "screen");
         Assert.Equal(3, Count(o.Until("objects"), Mark));
+        // One player: the stats that the first scene's player keeps across loads, not a second copy.
+        Assert.Equal(1, Count(o.After("objects").Until("press E"), "PlayerStats ("));
         Assert.StartsWith("InteractionPanel (0.00, 2.50, 6.00)", Line(o.After("objects"), "InteractionPanel"));
         string typing = o.After("press E").After("screen");
         Assert.Matches("Box/NPCName: Mayor\n  Box/Text: Welcome[^\n]*\n", typing.Until("press Return"));

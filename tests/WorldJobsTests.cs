@@ -25,6 +25,24 @@ public class WorldJobsTests
     static float Y(string line) =>
         float.Parse(Regex.Match(line, "\\(-?[0-9.]+, (-?[0-9.]+),").Groups[1].Value, CultureInfo.InvariantCulture);
 
+    static UnityEngine.Vector3 At(string line)
+    {
+        var c = Regex.Match(line, "\\((-?[0-9.]+), (-?[0-9.]+), (-?[0-9.]+)\\)").Groups;
+        float F(int i) => float.Parse(c[i].Value, CultureInfo.InvariantCulture);
+        return new UnityEngine.Vector3(F(1), F(2), F(3));
+    }
+
+    // Each named panel's alpha by its distance from the main camera: 1 within near, 0 beyond near + 5, linear between.
+    static void FadesWithDistance(string objects, string name, float near)
+    {
+        UnityEngine.Vector3 camera = At(Line(objects, "Main Camera"));
+        foreach (Match m in Regex.Matches(objects, "(?m)^" + name + " .*$"))
+        {
+            float expected = UnityEngine.Mathf.Clamp01(1 - ((At(m.Value) - camera).magnitude - near) / 5);
+            Assert.InRange(Number(m.Value, "alpha"), expected - 0.1f, expected + 0.1f);
+        }
+    }
+
     [Fact]
     public void WarpZonesAndCheckWarpSetTheWorldStatesThatTheMusicFollows()
     {
@@ -78,6 +96,9 @@ public class WorldJobsTests
         Assert.InRange(ratio, 0f, 0.5f);
         Assert.Contains("_BlinkMask=BlinkMask", Line(first, "BloomFX"));
         Assert.Contains("cull[10]=200", Line(first, "Main Camera"));
+        // Enemies' health bars fade from 20 to 25 away from the camera, villagers' name panels from 10 to 15.
+        FadesWithDistance(first, "HealthBar", 20);
+        FadesWithDistance(first, "UIPanel", 10);
         Assert.Contains("_Color=RGBA(1.000, 0.922, 0.016, 1.000)", Line(first, "PlayerTest"));
         // One callback a frame for each of the two enabled cameras (main and map), and no more.
         Assert.Equal(2, Regex.Matches(game.After("wait 0.2").Until("objects"), "OnRenderer").Count / 10);
@@ -87,12 +108,15 @@ public class WorldJobsTests
         // An attack in the village cuts grass for 0.1 s.
         Assert.Contains("TestCutting updateCuts", Line(game.After("press Mouse0"), "Player "));
         Assert.DoesNotContain("updateCuts", Line(game.After("wait 0.2"), "Player "));
-        // The marker bobs.
-        Assert.NotEqual(Y(Line(first, "Cursor")), Y(Line(game.After("wait 0.2"), "Cursor")));
+        // The marker bobs within its amplitude (0.01) of its height (2).
+        var heights = Regex.Matches(game, "(?m)^Cursor .*$").Select(m => Y(m.Value)).ToList();
+        Assert.All(heights, y => Assert.InRange(y, 1.99f, 2.01f));
+        Assert.True(heights.Distinct().Count() > 1);
 
-        // Walking past the Fisherman: the interaction panel over him and the Engineer's name panel fade.
+        // Walking past the Fisherman: the interaction panel over him stays opaque within 2 units of him on the ground,
+        // its height above him not counted, and the Engineer's name panel fades.
         string west = game.After("release A");
-        Assert.InRange(Number(Line(west, "InteractionPanel"), "_Alpha"), 0.01f, 0.99f);
+        Assert.Equal(1f, Number(Line(west, "InteractionPanel"), "_Alpha"));
         Assert.Contains(west.Until("hold D").Split('\n'), l => l.StartsWith("UIPanel") && Number(l, "alpha") is > 0 and < 1);
 
         // The fog zone north of the village: fog ramps to 0.02 in 3 s, off once the player leaves.
