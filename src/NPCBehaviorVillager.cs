@@ -216,9 +216,8 @@ public class NPCBehaviorVillager : MonoBehaviour, IDamageable
         agent.SetDestination(safePosition); // Calcule le trajet du villageois en fuite
         animator.SetBool("isRunning", true);
 
-        // Boucle de surveillance du stuck, until the villager is near the mayor or has reached the safe point
-        while (Vector3.Distance(transform.position, mayorTransform.position) > 2f
-               && (agent.pathPending || agent.remainingDistance > agent.stoppingDistance))
+        // Boucle de surveillance du stuck
+        while (Vector3.Distance(transform.position, mayorTransform.position) > 2f)
         {
             // Vérifiez si l'agent est bien en mouvement
             if (agent.pathPending || agent.remainingDistance > agent.stoppingDistance)
@@ -231,6 +230,8 @@ public class NPCBehaviorVillager : MonoBehaviour, IDamageable
                     agent.SetDestination(safePosition);
                 }
             }
+            // The safe point is reached, even if it lies more than 2 units from the mayor.
+            else break;
 
             yield return null; // Attend la prochaine frame
         }

@@ -204,11 +204,6 @@ namespace UnityEngine.UIElements
                 if (bag.TryGetAttributeValue("class", out var c))
                     foreach (var k in c.Split(' ', StringSplitOptions.RemoveEmptyEntries)) ve.AddToClassList(k);
                 if (ve is TextElement t && bag.TryGetAttributeValue("text", out var s)) t.text = s;
-                // The inline style's display, as a template's style="display: flex;" gives it.
-                if (bag.TryGetAttributeValue("style", out var css))
-                    foreach (var rule in css.Split(';'))
-                        if (rule.Split(':') is [var key, var value] && key.Trim() == "display")
-                            ve.style.display = value.Trim() == "none" ? DisplayStyle.None : DisplayStyle.Flex;
             }
         }
     }

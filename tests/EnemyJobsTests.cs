@@ -272,9 +272,9 @@ public class EnemyJobsTests
         // Between attacks it moves to points around the arena's centre, on every side of it.
         var centre = new GameObject("Centre").transform;
         centre.position = new Vector3(5, 0, 5);
-        typeof(Crabiboss).GetField("center", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(crab, centre);
-        MethodInfo move = typeof(Crabiboss).GetMethod("PlayMoove", BindingFlags.Instance | BindingFlags.NonPublic);
-        FieldInfo next = typeof(Crabiboss).GetField("nextPos", BindingFlags.Instance | BindingFlags.NonPublic);
+        typeof(Crabiboss).GetField("center", hidden).SetValue(crab, centre);
+        MethodInfo move = typeof(Crabiboss).GetMethod("PlayMoove", hidden);
+        FieldInfo next = typeof(Crabiboss).GetField("nextPos", hidden);
         var points = Enumerable.Range(0, 20).Select(i => { move.Invoke(crab, null); return (Vector3)next.GetValue(crab) - centre.position; }).ToList();
         Assert.All(points, p => Assert.True(Mathf.Abs(p.x) <= 10 && Mathf.Abs(p.z) <= 10));
         Assert.True(points.Any(p => p.x < 0) && points.Any(p => p.x > 0) && points.Any(p => p.z < 0) && points.Any(p => p.z > 0));

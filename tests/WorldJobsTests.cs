@@ -22,8 +22,7 @@ public class WorldJobsTests
     static float Number(string line, string key) =>
         float.Parse(Regex.Match(line, Regex.Escape(key) + "=(-?[0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
 
-    static float Y(string line) =>
-        float.Parse(Regex.Match(line, "\\(-?[0-9.]+, (-?[0-9.]+),").Groups[1].Value, CultureInfo.InvariantCulture);
+    static float Y(string line) => At(line).y;
 
     static UnityEngine.Vector3 At(string line)
     {
