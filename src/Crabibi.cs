@@ -77,7 +77,7 @@ public class Crabibi : Ennemies
     /// Rises linearly to 1 as ratio reaches borne, then stays at 1. With borne 0.25, a ratio of 0.1
     /// gives 0.4. With borne 0 it returns 1 without dividing.
     /// </summary>
-    float MagieNoire(float ratio)
+    float GrowthFactor(float ratio)
     {
         if (ratio < borne)
         {
@@ -135,7 +135,7 @@ public class Crabibi : Ennemies
                 hydroSize += Time.deltaTime;
                 // Reaches full length 6 once hydroSize / 3 reaches borne. With borne 0.5 that
                 // takes 1.5 s. hydroSize advances only while canGrow is true.
-                float zScale = hydrocanonMaxSize * MagieNoire(hydroSize/hydrocanonMaxTimer);
+                float zScale = hydrocanonMaxSize * GrowthFactor(hydroSize/hydrocanonMaxTimer);
                 Vector3 newScale = new Vector3(hydrocanon.transform.localScale.x, hydrocanon.transform.localScale.y, zScale);
                 hydrocanon.transform.localScale = newScale;
             }

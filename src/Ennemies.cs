@@ -323,17 +323,17 @@ public class Ennemies : MonoBehaviour, IDamageable
 
 
         // Restarts the push so two overlapping pushes never both write the agent velocity.
-        if (tempCoroutine != null)
+        if (knockBackPushCoroutine != null)
         {
-            StopCoroutine(tempCoroutine);
+            StopCoroutine(knockBackPushCoroutine);
         }
 
-        tempCoroutine = StartCoroutine(Temp());
+        knockBackPushCoroutine = StartCoroutine(KnockBackPush());
     }
 
-    private Coroutine tempCoroutine;
+    private Coroutine knockBackPushCoroutine;
 
-    IEnumerator Temp()
+    IEnumerator KnockBackPush()
     {
         // Pushes away from the player for 0.05 s, with speed falling off as (1 - t)^2 from
         // knockbackForce to 0.
@@ -348,7 +348,7 @@ public class Ennemies : MonoBehaviour, IDamageable
         }
 
         m_agent.velocity=Vector3.zero;
-        tempCoroutine = null;
+        knockBackPushCoroutine = null;
     }
     
     public bool IsInAttackRange(float _dist, float _range)
@@ -432,15 +432,15 @@ public class Ennemies : MonoBehaviour, IDamageable
     /// </summary>
     private System.Collections.IEnumerator Death()
     {
-        float jsp = 0;
+        float timeRatio = 0;
         float timer = 0;
         float max = 2;
         while (timer < max)
         {
-            jsp = timer / max;
+            timeRatio = timer / max;
             foreach (var item in renderers)
             {
-                item.material.SetFloat("_TimeRatio",jsp);
+                item.material.SetFloat("_TimeRatio",timeRatio);
             }
             timer += Time.deltaTime;
             yield return null;

@@ -9,7 +9,7 @@ public class GobelinSword : Ennemies
 {
     [SerializeField] private GobelinSound sound;
 
-    private bool localBool;
+    private bool specialTriggered;
     private void Start()
     {   
         m_agent = GetComponent<NavMeshAgent>();
@@ -37,19 +37,20 @@ public class GobelinSword : Ennemies
         if (m_usingSpecial)
         {
             
-            if (!localBool)
+            if (!specialTriggered)
             {
-                localBool = true;
+                specialTriggered = true;
                 animator.SetTrigger("attackUlti");
             }
 
             // The special ends once layer 0's current state has played through once, read from the
-            // frame after the trigger; localBool keeps the trigger from firing again each frame.
+            // frame after the trigger; specialTriggered keeps the trigger from firing again each
+            // frame.
             else if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
             {
                 m_SpecialAvailable = false;
                 m_usingSpecial = false;
-                localBool = false;
+                specialTriggered = false;
 
 
             }

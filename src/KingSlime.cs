@@ -283,13 +283,13 @@ public class KingSlime : MonoBehaviour, IDamageable
     {
 
 
-        int a = 4;
+        int nbPrefab = 4;
         for (int i = 1; i <= 3; i++)
         {
-            for (int j = 0; j < a; j++)
+            for (int j = 0; j < nbPrefab; j++)
             {
                 // Angle pour répartir les prefabs uniformément autour du boss
-                float angle = j * 1.0f / a; // Diviser l'angle total par le nombre de prefabs
+                float angle = j * 1.0f / nbPrefab; // Diviser l'angle total par le nombre de prefabs
                 float radianAngle = angle * Mathf.PI * 2; // Convertir l'angle en radians
 
                 // Calcul des positions x et z pour le cercle autour du boss
@@ -299,7 +299,7 @@ public class KingSlime : MonoBehaviour, IDamageable
                 // Instantiation du prefab à la position calculée
                 Instantiate(KingZonePrefab, spawnPosition, Quaternion.identity);
             }
-            a += 2;
+            nbPrefab += 2;
         }
         isAttacking = false;
     }

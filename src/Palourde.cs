@@ -11,7 +11,7 @@ public class Palourde : MonoBehaviour, IDamageable
     private float isinvincibleTimerMax;
 
     private float shootTimer;
-    private float shootTimerMAx;
+    private float shootTimerMax;
 
     Transform m_player;
     [SerializeField]
@@ -21,8 +21,8 @@ public class Palourde : MonoBehaviour, IDamageable
 
     [HideInInspector]
     public float m_hp;
-    float timerClood;
-    float timerCloodMax;
+    float timerCooldown;
+    float timerCooldownMax;
     // flip pour savoir si on atttaque
     bool isActive;
     [SerializeField]
@@ -67,12 +67,12 @@ public class Palourde : MonoBehaviour, IDamageable
         // re-setting it.
         isinvincibleTimerMax = 0f;
         isinvincibleTimer = isinvincibleTimerMax;
-        shootTimerMAx = 4f;
-        shootTimer = shootTimerMAx;
+        shootTimerMax = 4f;
+        shootTimer = shootTimerMax;
         // Hp grows by 5 per level above 1, so level 1 has 20 and level 3 has 30.
         m_hp = 20 + 5 * (m_level-1);
-        timerCloodMax = 2;
-        timerClood = timerCloodMax;
+        timerCooldownMax = 2;
+        timerCooldown = timerCooldownMax;
         isActive = false;
         m_timerChaseMax = 3;
         m_timerChase = m_timerChaseMax;
@@ -105,7 +105,7 @@ public class Palourde : MonoBehaviour, IDamageable
                 else
                 {
                     resetShoot();
-                    CloodShoot();
+                    CooldownShoot();
                 }
 
                 
@@ -176,14 +176,14 @@ public class Palourde : MonoBehaviour, IDamageable
         shot03.GetComponent<Rigidbody>().velocity = Quaternion.Euler(0f, -m_shotDispersion, 0f) * directionToPlayer;
     }
 
-    private void CloodShoot()
+    private void CooldownShoot()
     {
         
-        timerClood -= Time.deltaTime;
-        if (timerClood <= 0)
+        timerCooldown -= Time.deltaTime;
+        if (timerCooldown <= 0)
         {
             m_animator.SetTrigger("attack");
-            timerClood = timerCloodMax;
+            timerCooldown = timerCooldownMax;
         }
     }
 
@@ -196,9 +196,9 @@ public class Palourde : MonoBehaviour, IDamageable
         shootTimer -= Time.deltaTime;
         if(shootTimer <= 0)
         {
-            shootTimer = shootTimerMAx;
+            shootTimer = shootTimerMax;
             m_animator.SetTrigger("invincible");
-            timerClood = timerCloodMax;
+            timerCooldown = timerCooldownMax;
         }
     }
 

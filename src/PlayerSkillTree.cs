@@ -388,12 +388,12 @@ public class PlayerSkillTree : MonoBehaviour
     {
         // Every skill still locked is marked unlocked and its Effect runs once, and no skill points
         // change.
-        foreach (var VARIABLE in skills)
+        foreach (var entry in skills)
         {
-            if (VARIABLE.Value.isUnlocked)
+            if (entry.Value.isUnlocked)
                 continue;
-            VARIABLE.Value.isUnlocked = true;
-            VARIABLE.Value.Effect(VARIABLE.Value.Amount);
+            entry.Value.isUnlocked = true;
+            entry.Value.Effect(entry.Value.Amount);
         }
         
         // Afterwards, every SkillNames value is announced through "OnSkillUnlocked".

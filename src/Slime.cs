@@ -141,9 +141,9 @@ public class Slime : Ennemies
     {
 
 
-        Vector3 a = _target - transform.position;
+        Vector3 toTarget = _target - transform.position;
 
-        if (a.magnitude <= m_rangeBasic)
+        if (toTarget.magnitude <= m_rangeBasic)
         {
             m_usingAttack = true;
             animator.SetTrigger("attackbasic");

@@ -8,7 +8,7 @@ using UnityEngine;
 public class ThemeManager : MonoBehaviour
 {
     public static ThemeManager instance;
-    private bool blsInitialized;
+    private bool isInitialized;
 
     [Header("SoundBank")]
     [SerializeField] List<AK.Wwise.Bank> themeBank = null;
@@ -59,7 +59,7 @@ public class ThemeManager : MonoBehaviour
         }
 
         // Loads banks and subscribes once; the states start at None.
-        if (!blsInitialized)
+        if (!isInitialized)
         {
             LoadSoundBanks();
             SetWwiseGameState(GameManager.States.None);
@@ -68,7 +68,7 @@ public class ThemeManager : MonoBehaviour
             EventManager.AddListener("OnWorldStateChanged", this.WwiseSwitchMusicState);
         }
 
-        blsInitialized = true; 
+        isInitialized = true; 
     }
 
     private void LoadSoundBanks() //loads all the GameSound soundbanks in the field

@@ -78,17 +78,17 @@ public class UIScreenShopUI : UIScreen
     /// <summary>
     /// Passing false hides every mesh under the object tagged "Player", true shows them again.
     /// </summary>
-    void HidePlayer(bool uu)
+    void HidePlayer(bool visible)
     {
         SkinnedMeshRenderer[] skinnedmeshrenderer = UnityEngine.GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<SkinnedMeshRenderer>();
         MeshRenderer[] meshrenderer= UnityEngine.GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<MeshRenderer>();
         foreach(var rend in skinnedmeshrenderer)
         {
-            rend.enabled = uu;
+            rend.enabled = visible;
         }
         foreach (var rend in meshrenderer)
         {
-            rend.enabled = uu;
+            rend.enabled = visible;
         }
     }
 
