@@ -14,10 +14,7 @@ public struct Events {
     public const string OnGameResume = "OnGameResume";
     public const string OnGameExitToDesktop = "OnGameExitToDesktop";
     public const string OnFadeIn = "OnFadeIn";
-    /// <summary>
-    /// The field name starts lowercase, but its value is "OnFadeOut". Listeners match on the value.
-    /// </summary>
-    public const string onFadeOut = "OnFadeOut";
+    public const string OnFadeOut = "OnFadeOut";
     
     //DIALOGUE
     public const string OnDialogueTriggered = "OnDialogueTriggered";

@@ -137,9 +137,9 @@ public class PlayerSounds : MonoBehaviour
     {
         terrainPos = transform.position;
 
-        Vector3 returnPos = terrainPos - terrain.transform.position;
-        int mapPosX = (int)((returnPos.x / terrainData.size.x) * terrainData.alphamapWidth);
-        int mapPosZ = (int)((returnPos.z / terrainData.size.z) * terrainData.alphamapHeight);
+        Vector3 worldToTerrainPos = terrainPos - terrain.transform.position;
+        int mapPosX = (int)((worldToTerrainPos.x / terrainData.size.x) * terrainData.alphamapWidth);
+        int mapPosZ = (int)((worldToTerrainPos.z / terrainData.size.z) * terrainData.alphamapHeight);
 
         float[,,] alphaMaps = terrainData.GetAlphamaps(mapPosX, mapPosZ, 1, 1);
 

@@ -32,9 +32,9 @@ public class UIScreenQuestBoard : UIScreen
 
 
     /// <summary>
-    /// Gains one entry per quest on each list rebuild; it is never cleared.
+    /// One entry per quest shown, rebuilt with the list.
     /// </summary>
-    private List<QuestUI> questDatas = new List<QuestUI>();
+    private List<QuestUI> questUIs = new List<QuestUI>();
     private VisualElement screen;
 
     private VisualElement questList;
@@ -129,7 +129,7 @@ public class UIScreenQuestBoard : UIScreen
             }
 
             questList.Add(questUI.quest);
-            questDatas.Add(questUI);
+            questUIs.Add(questUI);
         }
     }
 
@@ -137,7 +137,7 @@ public class UIScreenQuestBoard : UIScreen
     {
         // Clears the visual list before rebuilding so quests are not shown twice.
         questList.Clear();
-        questDatas.Clear();
+        questUIs.Clear();
         InitQuestList();
     }
 
