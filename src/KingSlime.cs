@@ -342,7 +342,7 @@ public class KingSlime : MonoBehaviour, IDamageable
         int nbShot = 10;
         for(int i = 0; i < nbShot;i ++)
         {
-            float angle = (float)i / (float)nbShot;
+            float angle = (float)i / nbShot;
             float radianAngle = angle * Mathf.PI * 2; // Convertir l'angle en radians
             Vector3 direction = new Vector3(Mathf.Cos(radianAngle), 0, Mathf.Sin(radianAngle));
             Vector3 spawnPosition = this.transform.position + direction + new Vector3(0, 1, 0);

@@ -149,7 +149,7 @@ public class PatrolManager : MonoBehaviour
         // Slot offsets of 2 units on a circle keep members from all taking the same point; the
         // random centre is still shared by none, since each member samples its own. Waypoint
         // patrols wander around the current waypoint.
-        float angle = (float)patrol.IndexOf(_ennemies) / (float)patrol.Count;
+        float angle = (float)patrol.IndexOf(_ennemies) / patrol.Count;
         float radianAngle = angle * Mathf.PI * 2; // Convertir l'angle en radians
         Vector3 offset = new Vector3(Mathf.Cos(radianAngle) * offsetwander, 0, Mathf.Sin(radianAngle)* offsetwander);
         Vector3 newLocation = NavMeshUtils.RandomNavSphere(isRAndomMovement ? m_patrollStart.position : m_WanderPos, m_wanderRadius, -1) + offset;

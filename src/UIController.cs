@@ -511,8 +511,8 @@ public class UIController : MonoBehaviour
             string eventName = "OnEnterBossFight";
             ParamList parameters = new ParamList();
             parameters.Add("bossName", "Boss");
-            parameters.Add("bossHealth", (float)100f);
-            parameters.Add("bossMaxHealth", (float)100f);
+            parameters.Add("bossHealth", 100f);
+            parameters.Add("bossMaxHealth", 100f);
 
             EventManager.TriggerEvent(eventName, parameters);
         }
@@ -532,8 +532,8 @@ public class UIController : MonoBehaviour
         {
             string eventName = "OnBossHealthChanged";
             ParamList parameters = new ParamList();
-            parameters.Add("bossHealth", (float)100f);
-            parameters.Add("bossMaxHealth", (float)100f);
+            parameters.Add("bossHealth", 100f);
+            parameters.Add("bossMaxHealth", 100f);
             EventManager.TriggerEvent(eventName, parameters);
         }
     }

@@ -85,14 +85,14 @@ public class UIScreenSettings : UIScreen
         Slider volumeSlider = new Slider("Volume");
         volumeSlider.OnValueChanged += (value) =>
         {
-            AkSoundEngine.SetRTPCValue("MusicVolume", (float)value);
+            AkSoundEngine.SetRTPCValue("MusicVolume", value);
         };
         volumeRoot.Add(volumeSlider);
 
         Slider sfxSlider = new Slider("SFX");
         sfxSlider.OnValueChanged += (value) =>
         {
-            AkSoundEngine.SetRTPCValue("SFXVolume", (float)value);
+            AkSoundEngine.SetRTPCValue("SFXVolume", value);
         };
         sfxRoot.Add(sfxSlider);
 
