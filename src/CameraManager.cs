@@ -269,8 +269,6 @@ public class CameraManager : MonoBehaviour
         // blend instead of 0.2 s.
         if (_param["isTarget"] != null)
         {
-            bool isTarget = (bool)_param["isTarget"];
-
             if (priority == 0)
             {
                 mainCamera.m_DefaultBlend.m_Time = 0.8f;

@@ -46,7 +46,6 @@ public class Hydrocanon : MonoBehaviour
         {
             // Applied per physics step with deltaTime, so this is about dmg * 2 damage per second.
             PlayerStat.Instance.IsHit(dmg * Time.deltaTime*2);
-            Vector3 direction = other.transform.position - transform.parent.position;
         }
     }
 

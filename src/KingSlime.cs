@@ -200,7 +200,6 @@ public class KingSlime : MonoBehaviour, IDamageable
         int index = Random.Range(0, m_wayPoint.Count);
 
         posWayPoint = m_wayPoint[index].position;
-        Vector3 dir = m_playerTarget.position - transform.position;
         Quaternion rotDir = Quaternion.LookRotation(new Vector3(posWayPoint.x - transform.position.x, 0, posWayPoint.z - transform.position.z));
         transform.rotation = rotDir;
         isMoving = true;
@@ -310,9 +309,6 @@ public class KingSlime : MonoBehaviour, IDamageable
         float count = 25;
         for (int i = 0; i < count; i++)
         {
-            int pair = i % 2;
-            float f = count * 2;
-            float offset = pair / f;
             // 25 shots at i/25 of a turn; odd shots add 1/50 of a turn, and odd nbAttackLast adds
             // 1/25, which shifts the whole ring between repeats.
             float angle = i / count + i % 2 / (count * 2) + nbAttackLast %2  / count;

@@ -143,9 +143,8 @@ public class NPCBehaviorEngineer : MonoBehaviour
     {
         yield return IdlePause();
 
-        Vector3 randomPoint = Vector3.zero;
         // Picks a point up to 10 units away, snapped to the NavMesh.
-        randomPoint = GetNearestNavMeshLocation(RandomNavSphere(transform.position, 10f, -1));
+        Vector3 randomPoint = GetNearestNavMeshLocation(RandomNavSphere(transform.position, 10f, -1));
 
         // Points outside the movement area fall back to the nearest NavMesh spot to the area's
         // centre.

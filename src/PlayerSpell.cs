@@ -360,9 +360,8 @@ public class PlayerSpell : MonoBehaviour
         ParamList dico = new ParamList();
         dico.Add("skillID", skillID);
         dico.Add("CD", cooldown);
-        ParamList p = dico;
 
-        EventManager.TriggerEvent(eventName, p);
+        EventManager.TriggerEvent(eventName, dico);
     }
 
     #region Tourbilol

@@ -269,9 +269,8 @@ public class PlayerStat : MonoBehaviour
         ParamList dico = new ParamList();
         dico.Add("exp", experienceCurrent);
         dico.Add("expMax", experienceMax);
-        ParamList p = dico;
 
-        EventManager.TriggerEvent(eventName, p);
+        EventManager.TriggerEvent(eventName, dico);
 
         LevelUp();
     }
@@ -297,8 +296,7 @@ public class PlayerStat : MonoBehaviour
             ParamList dico = new ParamList();
             dico.Add("level", level);
             dico.Add("skillPoints", skillPoints);
-            ParamList p = dico;
-            EventManager.TriggerEvent(eventName, p);
+            EventManager.TriggerEvent(eventName, dico);
         }
     }
 
