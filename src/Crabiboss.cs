@@ -436,9 +436,9 @@ public class Crabiboss : MonoBehaviour, IDamageable
     {
         m_timerAttack = 0;
         
-        // Cycles SPIN, CHARGE, BUBBLE, SANDZONE in enum order; SIZE (4) is never reached because
-        // of % 4.
-        AttackKingCrabiboss nextAttack = (AttackKingCrabiboss)(index++ % 4);
+        // Cycles SPIN, CHARGE, BUBBLE, SANDZONE in enum order; SIZE is never reached because of
+        // % SIZE.
+        AttackKingCrabiboss nextAttack = (AttackKingCrabiboss)(index++ % (int)AttackKingCrabiboss.SIZE);
         m_attackKingCrabiboss = nextAttack;
 
         switch (m_attackKingCrabiboss)

@@ -144,7 +144,7 @@ public class NPCBehaviorEngineer : MonoBehaviour
         yield return IdlePause();
 
         // Picks a point up to 10 units away, snapped to the NavMesh.
-        Vector3 randomPoint = GetNearestNavMeshLocation(RandomNavSphere(transform.position, 10f, -1));
+        Vector3 randomPoint = GetNearestNavMeshLocation(RandomNavSphere(transform.position, 10f, NavMesh.AllAreas));
 
         // Points outside the movement area fall back to the nearest NavMesh spot to the area's
         // centre.

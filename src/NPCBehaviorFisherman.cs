@@ -161,7 +161,7 @@ public class NPCBehaviorFisherman : MonoBehaviour
     {
         yield return IdlePause();
 
-        Vector3 newDestination = GetNearestNavMeshLocation(RandomNavSphere(transform.position, 10f, -1));
+        Vector3 newDestination = GetNearestNavMeshLocation(RandomNavSphere(transform.position, 10f, NavMesh.AllAreas));
 
         // A random point up to 10 units away can fall outside the area; in that case the agent
         // falls back to the nearest NavMesh point to the area's centre.

@@ -207,7 +207,7 @@ public class NPCBehaviorMayor : MonoBehaviour
         yield return IdlePause();
 
         // Sélection d'une nouvelle destination proche avant le déplacement
-        Vector3 randomPosition = GetNearestNavMeshLocation(RandomNavSphere(transform.position, 10f, -1));
+        Vector3 randomPosition = GetNearestNavMeshLocation(RandomNavSphere(transform.position, 10f, NavMesh.AllAreas));
         
         // bounds is the collider's axis-aligned box. A point outside it falls back to the area's
         // own position, snapped to the NavMesh.

@@ -169,7 +169,7 @@ public class NPCBehaviorVillager : MonoBehaviour, IDamageable
         // bounds. The villager must therefore stay within reach (10 units) of movementArea.
         while(!isValidPosition)
         {
-            result = RandomNavSphere(transform.position, 10f, -1);
+            result = RandomNavSphere(transform.position, 10f, NavMesh.AllAreas);
             if(movementArea.bounds.Contains(result))
             {
                 isValidPosition = true;

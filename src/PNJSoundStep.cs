@@ -32,19 +32,19 @@ public class PNJSoundStep: MonoBehaviour
     public void PNJFootstepSound()
     {
         GroundSwitch();
-        if (textureIndex == 0)
+        if (textureIndex == (int)GROUND.GRASS)
         {
             AkSoundEngine.SetSwitch("Footsteps", "Grass", this.gameObject);
         }
-        else if (textureIndex == 1)
+        else if (textureIndex == (int)GROUND.DIRT)
         {
             AkSoundEngine.SetSwitch("Footsteps", "Dirt", this.gameObject);
         }
-        else if (textureIndex == 2)
+        else if (textureIndex == (int)GROUND.SAND)
         {
            AkSoundEngine.SetSwitch("Footsteps", "Sand", this.gameObject);
         }
-        else if (textureIndex == 3)
+        else if (textureIndex == (int)GROUND.ROCK)
         {
             AkSoundEngine.SetSwitch("Footsteps", "Rock", this.gameObject);
             Debug.Log("Rock");

@@ -152,7 +152,7 @@ public class PatrolManager : MonoBehaviour
         float angle = (float)patrol.IndexOf(_ennemies) / patrol.Count;
         float radianAngle = angle * Mathf.PI * 2; // Convertir l'angle en radians
         Vector3 offset = new Vector3(Mathf.Cos(radianAngle) * offsetwander, 0, Mathf.Sin(radianAngle)* offsetwander);
-        Vector3 newLocation = NavMeshUtils.RandomNavSphere(isRAndomMovement ? m_patrollStart.position : m_WanderPos, m_wanderRadius, -1) + offset;
+        Vector3 newLocation = NavMeshUtils.RandomNavSphere(isRAndomMovement ? m_patrollStart.position : m_WanderPos, m_wanderRadius, UnityEngine.AI.NavMesh.AllAreas) + offset;
         _ennemies.m_agent.SetDestination(newLocation);
     }
 

@@ -97,7 +97,7 @@ public class PlayerSpell : MonoBehaviour
 
                     // A negative cooldown is sent with the event so listeners can clear the
                     // cooldown display.
-                    TriggerSpellEvent(2, -archangeDelay);
+                    TriggerSpellEvent((int)PlayerSkillTree.SkillNames.Archangel, -archangeDelay);
                 }
             }
             if (Inputs.GetKeyDown(ActionKey.Spell4))
@@ -108,7 +108,7 @@ public class PlayerSpell : MonoBehaviour
 
                     canCastImmunity = true;
 
-                    TriggerSpellEvent(3, -immunityDelay);
+                    TriggerSpellEvent((int)PlayerSkillTree.SkillNames.Invicibility, -immunityDelay);
                 }
             }
             return;
@@ -149,7 +149,7 @@ public class PlayerSpell : MonoBehaviour
         // Requires mana for two fireballs; each is spent only when the second spawn runs.
         if (Inputs.GetKeyDown(ActionKey.Spell1) && PlayerSkillTree.Instance.skills["Double"].isUnlocked && PlayerStat.Instance.manaCurrent >= costFireball * 2 && canCastFireBall)
         {
-            TriggerSpellEvent(0, 2);
+            TriggerSpellEvent((int)PlayerSkillTree.SkillNames.DoubleFireBall, 2);
 
             player.anim.SetTrigger("Magie");
 
@@ -320,7 +320,7 @@ public class PlayerSpell : MonoBehaviour
 
     private System.Collections.IEnumerator ArchangeDelay()
     {
-        TriggerSpellEvent(2, archangeDelay);
+        TriggerSpellEvent((int)PlayerSkillTree.SkillNames.Archangel, archangeDelay);
 
         yield return new WaitForSeconds(archangeDelay);
 
@@ -344,7 +344,7 @@ public class PlayerSpell : MonoBehaviour
 
     private System.Collections.IEnumerator ImmunityDelay()
     {
-        TriggerSpellEvent(3, immunityDelay);
+        TriggerSpellEvent((int)PlayerSkillTree.SkillNames.Invicibility, immunityDelay);
 
         yield return new WaitForSeconds(immunityDelay);
 
@@ -421,7 +421,7 @@ public class PlayerSpell : MonoBehaviour
 
     private System.Collections.IEnumerator TourbilolDelay()
     {
-        TriggerSpellEvent(1, 3);
+        TriggerSpellEvent((int)PlayerSkillTree.SkillNames.Tourbilol, 3);
 
         yield return new WaitForSeconds(3);
 
@@ -433,7 +433,7 @@ public class PlayerSpell : MonoBehaviour
 
     private System.Collections.IEnumerator SlashDelay()
     {
-        TriggerSpellEvent(4, 3);
+        TriggerSpellEvent((int)PlayerSkillTree.SkillNames.EnergyWave, 3);
 
         yield return new WaitForSeconds(3);
 

@@ -181,7 +181,7 @@ public class PlayerStat : MonoBehaviour
                 GameManager.Instance.SetSceneToLoad("TutoIsland");
             }
 
-            StartCoroutine(CameraFadeEffect.FadeIn("Loading", 2));
+            StartCoroutine(CameraFadeEffect.FadeIn("Loading", CameraFadeEffect.defaultFadeDuration));
         }
     }
 

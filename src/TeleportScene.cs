@@ -64,7 +64,7 @@ public class TeleportScene : Interactable
         UpdateWorldState();
         // StartCoroutine returns at the first yield, so every state change above is already done
         // when the fade begins.
-        StartCoroutine(CameraFadeEffect.FadeIn("Loading", 2f));
+        StartCoroutine(CameraFadeEffect.FadeIn("Loading", CameraFadeEffect.defaultFadeDuration));
     }
 
     /// <summary>

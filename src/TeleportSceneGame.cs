@@ -52,7 +52,7 @@ public class TeleportSceneGame : Interactable
     {
         // Unlike TeleportScene, this neither records a teleporter nor clears isNewGame.
         GameManager.Instance.SetSceneToLoad("Game");
-        StartCoroutine(CameraFadeEffect.FadeIn("Loading", 2f));
+        StartCoroutine(CameraFadeEffect.FadeIn("Loading", CameraFadeEffect.defaultFadeDuration));
         // Still runs in this call, because StartCoroutine returns at the fade's first yield.
         GameManager.SetWorldState(GameManager.WorldState.Exploration);
         CreateWarpEffect();

@@ -628,9 +628,8 @@ public class UIScreenInGameUI : UIScreen
         if (buffData == null)
             return;
 
-        // BuffType 0 goes to the first slot (health). Every other value goes to the second slot
-        // (mana).
-        VisualElement consumable = (int)buffData.BuffType == 0 ? consumables.healthPotion : consumables.manaPotion;
+        // Health goes to the first slot. Every other type goes to the second slot (mana).
+        VisualElement consumable = buffData.BuffType == Item.Buff.Type.Health ? consumables.healthPotion : consumables.manaPotion;
         consumable.style.backgroundImage = new StyleBackground(Background.FromTexture2D(buffData.Icon));
         consumable.style.display = DisplayStyle.Flex;
         consumable.Q<Label>("Count").text = Inventory.GetItemCount(buffData).ToString();
