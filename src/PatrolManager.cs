@@ -108,7 +108,7 @@ public class PatrolManager : MonoBehaviour
         return center;
     }
     // methode de retour a la patrouille 
-    private void MooveToPlayer(Vector3 _target, Ennemies _ennemies)
+    private void MooveToPlayer(Vector3 _target, Ennemies _ennemies, int _activeCount)
     {
         // Passes each member's slot and the group size so members can spread around the player.
         _ennemies.AttackMoove(patrol.IndexOf(_ennemies), patrol.Count);
@@ -118,7 +118,7 @@ public class PatrolManager : MonoBehaviour
         {
             // This is called once per active member each frame, so each call takes its share of the
             // frame and the shared timer runs down at one second per second.
-            m_timerChase -= Time.deltaTime / patrol.FindAll(e => e.isActiveAndEnabled).Count;
+            m_timerChase -= Time.deltaTime / _activeCount;
             if(m_timerChase <= 0)
             {
                 isAttacking = false;
@@ -276,11 +276,12 @@ public class PatrolManager : MonoBehaviour
         else
         {
             CheckPatrolCount();
+            int activeCount = patrol.FindAll(e => e.isActiveAndEnabled).Count;
             foreach (Ennemies ennemi in patrol)
             {
                 if (ennemi.isActiveAndEnabled)
                 {
-                    MooveToPlayer(m_player.position, ennemi);
+                    MooveToPlayer(m_player.position, ennemi, activeCount);
                 }
             }
         }
