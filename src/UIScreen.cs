@@ -148,6 +148,19 @@ public class UIScreen : VisualElement
         return style.display != DisplayStyle.None;
     }
 
+    /// <summary>
+    /// Hides this screen after delay milliseconds, unless it has become the current screen again
+    /// by then.
+    /// </summary>
+    protected void HideUnlessReopened(long delay)
+    {
+        schedule.Execute(() =>
+        {
+            if (UIController.Instance.currentScreen != this)
+                style.display = DisplayStyle.None;
+        }).StartingIn(delay);
+    }
+
     public new class UxmlFactory : UxmlFactory<UIScreen, UxmlTraits>
     {
     }

@@ -169,11 +169,7 @@ public class UIScreenDialogBox : UIScreen
 
         // Hiding is delayed one second so the closing animation can finish before display becomes
         // None, unless the box has been shown again by then.
-        schedule.Execute(() =>
-        {
-            if (UIController.Instance.currentScreen != this)
-                this.style.display = DisplayStyle.None;
-        }).StartingIn(1000);
+        HideUnlessReopened(1000);
 
         UIController.PlayCloseMenuSound();
     }

@@ -132,7 +132,7 @@ public class UIScreenInventory : UIScreen
         // about one second for the transition to play before display becomes None; a screen
         // reopened by then stays.
         schedule.Execute(() => screen.AddToClassList("PopFromBottom")).StartingIn(100);
-        schedule.Execute(() => { if (UIController.Instance.currentScreen != this) style.display = DisplayStyle.None; }).StartingIn(1100);
+        HideUnlessReopened(1100);
     }
     #endregion
 

@@ -48,11 +48,7 @@ public class UIScreenSettings : UIScreen
         this.AddToClassList("FX_MenuBounceFromLeft");
         // Display stays Flex until the slide-out finishes, otherwise the screen would vanish
         // instantly; a screen reopened by then stays.
-        schedule.Execute((TimerState ev) =>
-        {
-            if (UIController.Instance.currentScreen != this)
-                this.style.display = DisplayStyle.None;
-        }).StartingIn(1000);
+        HideUnlessReopened(1000);
     }
 
     private void InitButtons()

@@ -134,11 +134,7 @@ public class UIScreenShopUI : UIScreen
         {
             screen.AddToClassList("PopFromBottom");
         }).StartingIn(100);
-        schedule.Execute(() =>
-        {
-            if (UIController.Instance.currentScreen != this)
-                this.style.display = DisplayStyle.None;
-        }).StartingIn(1100);
+        HideUnlessReopened(1100);
     }
 
     private void InitButtons()

@@ -134,12 +134,7 @@ public class UIScreenSkillTree : UIScreen
 
         }).StartingIn(100);
 
-        schedule.Execute(() =>
-        {
-            if (UIController.Instance.currentScreen != this)
-                style.display = DisplayStyle.None;
-
-        }).StartingIn(1100);
+        HideUnlessReopened(1100);
     }
 
     private void InitStat()
