@@ -566,8 +566,9 @@ public class UIController : MonoBehaviour
         UIScreen screen = Instance.currentScreen;
         screen.OnScreenDisabled();
 
-        // The screen that was current is hidden after 1000 ms, even if another is current by then.
-        screen.schedule.Execute(() => screen.style.display = DisplayStyle.None)
+        // The lambda reads currentScreen again after 1000 ms, so if the screen changes in that
+        // time the new one is hidden instead; if none is current by then, none is hidden.
+        screen.schedule.Execute(() => { if (Instance.currentScreen != null) Instance.currentScreen.style.display = DisplayStyle.None; })
             .StartingIn(1000);
     }
 

@@ -166,12 +166,13 @@ public class VillageJobsTests
     public void Job22_PortalToE1AndBack()
     {
         string o = Play(Walk(3.5f, "S"), "press E", "wait 1", "screen", "click No, later.", "wait 1.5", "screen", "press E",
-            "wait 1", "click Yes, now.", "wait 0.1", "objects", "wait 6", "objects", Walk(1.5f, "W"), "press E", "wait 1",
-            "click Yes, now.", "wait 6", "objects");
+            "wait 1", "click Yes, now.", "wait 0.1", "objects", "wait 1.4", "screen", "wait 6", "objects", Walk(1.5f, "W"),
+            "press E", "wait 1", "click Yes, now.", "wait 6", "objects");
         Assert.DoesNotContain("UIScreenDialogBox", o.After("click No, later.").After("screen").Until("press E"));
         string yes = o.After("click Yes, now.");
         Assert.Contains("[Wwise] State Music_Puzzles", yes.Until("objects"));
         Assert.StartsWith("WarpVFX(Clone) (0.00, 0.00, -17.", Line(yes.After("objects"), "WarpVFX(Clone)"));
+        Assert.DoesNotContain("[Screen] UIScreenInGameUI", yes.After("screen").Until("wait 6"));
         string e1 = yes.After("wait 6");
         Assert.Matches("\\[Scene\\] Loading\n(.*\n)*\\[Scene\\] E1\n", e1.Until("objects"));
         Assert.StartsWith("Player (0.00, 0.00, 0.00)", Line(e1.After("objects"), "Player ("));
